@@ -1,0 +1,6 @@
+namespace Oozi
+{
+	public class GameConfiguration
+    {
+	}
+}
