@@ -55,7 +55,7 @@ namespace Oozi.Model
         public static CollisionResponse? sprawdzKolizjeTylkoZiemia(IRegion regionA, BoundingBox boxA, IRegion regionB, BoundingBox boxB, Vector3 translationA)
         {
             CollisionResponse response = new CollisionResponse();
-            if (regionB.shape == RegionShape.Rectangular)
+            if (regionB.shape == RegionShape.Box)
             {
                 float brzegBoxB = boxB.Min.Y;
                 float maxBoxA = boxA.Max.Y;
@@ -426,7 +426,7 @@ namespace Oozi.Model
         /// </summary>
         public static float calculateDistanceToGround(IRegion regionA, BoundingBox boxA, IRegion regionB, BoundingBox boxB, Vector3 translationA)
         {
-            if (regionB.shape == RegionShape.Rectangular)
+            if (regionB.shape == RegionShape.Box)
             {
                 return boxB.Min.Y - boxA.Max.Y;
             }

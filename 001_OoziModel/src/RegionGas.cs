@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Oozi.Animations.Models;
 
 namespace Oozi.Model
 {

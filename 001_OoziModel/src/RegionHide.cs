@@ -1,5 +1,4 @@
 using System;
-using Oozi.Animations.Models;
 
 namespace Oozi.Model
 {

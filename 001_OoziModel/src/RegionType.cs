@@ -7,6 +7,6 @@ namespace Oozi.Model
     {
         EnemyTurn, TopSolid, Solid, Player, Object, Collision, AreaDamage, LadderBehavior, WaterRegion, EnemyRegion, CameraRegion, StopCameraX, CheckPoint,
         StompRegion, GroundRegion, SpawnRegion, GameHelp, TutorialTable, NoWallJumpRegion, SlipperyRegion, CrouchSlideRegion, RemoveEnemyRegion, TargetingRegion,
-        HideRegion, GasRegion, ForceRegion, On, Off, OnEnter, Unknown
+        HideRegion, GasRegion, ForceRegion, On, Off, OnEnter, Unknown, BoxInterior
     }
 }

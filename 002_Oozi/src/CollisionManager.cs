@@ -108,9 +108,9 @@ namespace Oozi
             {
                 korektaWysokosci = CollisionUtils.odlegloscDoObiektuPodObiektemA(przedmiot, regionKolizji, tymczasowyWektorPozycjiPoPrzesunieciu);
 
-                if (regionKolizji.shape == RegionShape.TriangleUp)
+                if (regionKolizji.shape == RegionShape.Poly)
                 {
-                    // Upward slopes take priority: the last TriangleUp distance wins when it is
+                    // Upward slopes take priority: the last Poly distance wins when it is
                     // smaller than the general minimum, even if it is zero or negative.
                     minimalnaKorektaWysokosciPochyłuWGóre = korektaWysokosci;
                 }
@@ -157,7 +157,7 @@ namespace Oozi
 
                     // Upward slopes count as below whenever their outline would be touched, since
                     // the bounding-box test misses a diagonal surface.
-                    if ((region.shape == RegionShape.TriangleUp && sprawdzenieKolizji.czyObrysBedzieWKolizjiPoPrzesunieciu) || czyRegionZnajdujeSiePodPrzedmiotem(region.shape, region.collisionBox.boundingBox, tymczasowyBoundingBoxDlaPrzedmiotu))
+                    if ((region.shape == RegionShape.Poly && sprawdzenieKolizji.czyObrysBedzieWKolizjiPoPrzesunieciu) || czyRegionZnajdujeSiePodPrzedmiotem(region.shape, region.collisionBox.boundingBox, tymczasowyBoundingBoxDlaPrzedmiotu))
                     {
                         regionyKolizjiPodPrzedmiotem.Add(region);
                     };

@@ -153,9 +153,9 @@ namespace Oozi
         /// </summary>
         public static float odlegloscDoObiektuPodObiektemA(IRegion obiektA, IRegion obiektB, Vector2 translation)
         {
-            // A half-circle-up region is treated as a sloped line through its two lowest-Y points.
+            // A Poly (slope) region is treated as a sloped line through its two lowest-Y points.
             // The gap is measured at both horizontal edges of A's box, and the smaller Y is kept.
-            if (((Region)obiektB).shape == RegionShape.HALF_CIRCLE_UP)
+            if (((Region)obiektB).shape == RegionShape.Poly)
             {
                 float xPositionA = obiektA.collisionBox.boundingBox.Min.X + translation.X + obiektA.world.X;
                 float xPositionB = obiektA.collisionBox.boundingBox.Max.X + translation.X + obiektA.world.X;

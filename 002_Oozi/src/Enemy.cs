@@ -100,7 +100,7 @@ namespace Oozi
 
         public bool isTurnRight()
         {
-            return direction == Direction.RIGHT;
+            return direction == Direction.Right;
         }
 
         /**
@@ -564,11 +564,11 @@ namespace Oozi
                 // or neither are inside, the direction stays as it was.
                 if (leftInLedge && !rightInLedge)
                 {
-                    direction = Direction.RIGHT;
+                    direction = Direction.Right;
                 }
                 else if (!leftInLedge && rightInLedge)
                 {
-                    direction = Direction.LEFT;
+                    direction = Direction.Left;
                 }
             }
         }
@@ -583,13 +583,13 @@ namespace Oozi
                 // With turnOn false the wall is still recorded in _hitWall but the facing is kept.
                 if (turnOn)
                 {
-                    if (direction == Direction.RIGHT)
+                    if (direction == Direction.Right)
                     {
-                        direction = Direction.LEFT;
+                        direction = Direction.Left;
                     }
                     else
                     {
-                        direction = Direction.RIGHT;
+                        direction = Direction.Right;
                     }
                 }
             }

@@ -131,7 +131,7 @@ namespace Oozi
 			}
 
 			realPosition = world + pos;
-			if (direction == Oozi.Model.Direction.DirectionLeft) {
+			if (direction == Oozi.Model.Direction.Left) {
 				realPosition += new Vector3(100, 0, 0);
 			}
 
@@ -149,7 +149,7 @@ namespace Oozi
 
 			if (machine.TimeInActiveState > 0.05f && dealsDamage && !(machine.CurrentState is BossStateMachine.StateVersusScreen)) {
 				Vector2 offset = Vector2.Zero;
-				if (direction == Oozi.Model.Direction.DirectionLeft) {
+				if (direction == Oozi.Model.Direction.Left) {
 					offset = new Vector2(100, 0);
 				}
 				TheGame.Get.ParticleManager.TriggerParticle("w1BossImmortal", realPosition.toVector2() + offset);
@@ -781,7 +781,7 @@ namespace Oozi
 					machine.enemy.world = machine.enemy.initialPosition;
 					machine.enemy.world = machine.enemy.world.SetX(-300);
 					machine.enemy.world += new Vector3(0, 55, 0);
-					machine.enemy.direction = Oozi.Model.Direction.DirectionRight;
+					machine.enemy.direction = Oozi.Model.Direction.Right;
 					delayTime = initialDelayTime; // 0.5 sec (initial is 0.5 sec)
 
 					machine.enemy.dealsDamage = true;
@@ -799,7 +799,7 @@ namespace Oozi
 					// The warning plays only on the first frame of each delay, since delayTime
 					// equals the constant only right after it is reset. It never plays in cycle 0.
 					if (delayTime == initialDelayTime && machine.cycle > 0) {
-						if (machine.enemy.direction == Oozi.Model.Direction.DirectionRight) {
+						if (machine.enemy.direction == Oozi.Model.Direction.Right) {
 							TheGame.Get.ParticleManager.TriggerParticle("w1BossFlyWarningLeft", new Vector2(0f, 1100f));
 						} else {
 							TheGame.Get.ParticleManager.TriggerParticle("w1BossFlyWarningRight", new Vector2(1700f, 1100f));
@@ -817,8 +817,8 @@ namespace Oozi
 						}
 					}
 
-					if (machine.enemy.direction == Oozi.Model.Direction.DirectionRight && machine.enemy.realPosition.X > 2100) {
-						machine.enemy.direction = Oozi.Model.Direction.DirectionLeft;
+					if (machine.enemy.direction == Oozi.Model.Direction.Right && machine.enemy.realPosition.X > 2100) {
+						machine.enemy.direction = Oozi.Model.Direction.Left;
 						delayTime = initialDelayTime;
 
 						soundPlayed = false;
@@ -826,12 +826,12 @@ namespace Oozi
 						// easy mode, attack on first one happens sooner
 						if (TheGame.Get.GameState.IsEasy && machine.cycle == 1) {
 							Shift(typeof(StateStomping));
-							machine.enemy.direction = Oozi.Model.Direction.DirectionRight;
+							machine.enemy.direction = Oozi.Model.Direction.Right;
 						}
 					}
 
-					if (machine.enemy.direction == Oozi.Model.Direction.DirectionLeft && machine.enemy.realPosition.X < -500) {
-						machine.enemy.direction = Oozi.Model.Direction.DirectionRight;
+					if (machine.enemy.direction == Oozi.Model.Direction.Left && machine.enemy.realPosition.X < -500) {
+						machine.enemy.direction = Oozi.Model.Direction.Right;
 						delayTime = initialDelayTime;
 						soundPlayed = false;
 						flyIndex++;

@@ -441,7 +441,7 @@ namespace Oozi
                     // The boss starts 500 units above its rest point, so Showing() moves it down
                     // for about a second.
                     enemy.world = enemy.initialPosition + new Vector3(0, -500, 0);
-                    enemy.direction = Direction.RIGHT;
+                    enemy.direction = Direction.Right;
                 }
 
                 public override void Update(TimeSpan timeSpan)
@@ -651,11 +651,11 @@ namespace Oozi
                         machine.directionFactor *= -1;
                         if (machine.directionFactor < 0)
                         {
-                            enemy.direction = Direction.LEFT;
+                            enemy.direction = Direction.Left;
                         }
                         else
                         {
-                            enemy.direction = Direction.RIGHT;
+                            enemy.direction = Direction.Right;
                         }
                     }
                     else
@@ -702,11 +702,11 @@ namespace Oozi
                         {
                             if (machine.directionFactor < 0)
                             {
-                                enemy.direction = Direction.LEFT;
+                                enemy.direction = Direction.Left;
                             }
                             else
                             {
-                                enemy.direction = Direction.RIGHT;
+                                enemy.direction = Direction.Right;
                             }
 
                             enemy.animation = enemy.idleToAttack02;

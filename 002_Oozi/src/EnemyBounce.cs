@@ -24,7 +24,7 @@ namespace Oozi
 		float timeIdle;
 
 		/** collisionType es opcional, por defecto su valor es 0 y no implica collision */
-		public override CollisionType collisionType { get { return CollisionType.STATIC; } set { } }
+		public override CollisionType collisionType { get { return CollisionType.Solid; } set { } }
 
 		public EnemyBounce (ModelGameObject gameObject) : base(gameObject) {}
 

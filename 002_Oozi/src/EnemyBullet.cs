@@ -94,7 +94,7 @@ namespace Oozi
 				//Can't turn around for this
 				IsTurnable = false;
 				// Homing missiles always face left; steering changes only the velocity.
-				direction = Direction.LEFT;
+				direction = Direction.Left;
 
 				if ((this.WorldCenter - level.player.WorldCenter).Length() < 800f && !level.player.dead)
 				{

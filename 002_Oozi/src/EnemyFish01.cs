@@ -342,12 +342,12 @@ namespace Oozi
 
                     if (machine.horizontalVelocity < 0)
                     {
-                        machine.fish.direction = Direction.LEFT;
+                        machine.fish.direction = Direction.Left;
                     }
 
                     if (machine.horizontalVelocity > 0)
                     {
-                        machine.fish.direction = Direction.RIGHT;
+                        machine.fish.direction = Direction.Right;
                     }
                 }
 
@@ -512,12 +512,12 @@ namespace Oozi
 
                     if (machine.horizontalVelocity < 0)
                     {
-                        machine.fish.direction = Direction.RIGHT;
+                        machine.fish.direction = Direction.Right;
                     }
 
                     if (machine.horizontalVelocity > 0)
                     {
-                        machine.fish.direction = Direction.LEFT;
+                        machine.fish.direction = Direction.Left;
                     }
 
                     machine.fish.initMove();

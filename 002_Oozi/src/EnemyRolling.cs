@@ -50,14 +50,14 @@ namespace Oozi
                     {
                         // Offsets depend on direction and world number, matching each world's
                         // sprite size and spawn effect.
-                        world = world + new Vector3(direction == Direction.LEFT ? 10 : -90, -60f, 0);
-                        TheGame.Get.ParticleManager.TriggerParticle(direction == Direction.LEFT ? "enemySpawnLeft" : "enemySpawnRight", world + collisionBox.center);
+                        world = world + new Vector3(direction == Direction.Left ? 10 : -90, -60f, 0);
+                        TheGame.Get.ParticleManager.TriggerParticle(direction == Direction.Left ? "enemySpawnLeft" : "enemySpawnRight", world + collisionBox.center);
                         Level.Get.playSound("Hedgehog_Spawn", WorldCenter);
                     }
                     if (level.WorldNumber == 2)
                     {
-                        world = world + new Vector3(direction == Direction.LEFT ? 10 : -190, -79, 0);
-                        TheGame.Get.ParticleManager.TriggerParticle(direction == Direction.LEFT ? "rollingStoneSpawnLeft" : "rollingStoneSpawnRight", world + collisionBox.center);
+                        world = world + new Vector3(direction == Direction.Left ? 10 : -190, -79, 0);
+                        TheGame.Get.ParticleManager.TriggerParticle(direction == Direction.Left ? "rollingStoneSpawnLeft" : "rollingStoneSpawnRight", world + collisionBox.center);
                     }
                 }
                 DrawEnabled = true;

@@ -207,7 +207,7 @@ namespace Oozi
 								}
 								
 								//direction fix
-								if(direction == Direction.LEFT)
+								if(direction == Direction.Left)
 								{
 									bullet.world += Vector3.Left * 50;
 								}

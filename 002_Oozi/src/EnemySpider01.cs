@@ -108,7 +108,7 @@ namespace Oozi
             // object was placed at in the level.
             initialPosition = world;
             startPosition = world;
-            collisionType = Oozi.Model.CollisionType.Dynamic;
+            collisionType = Oozi.Model.CollisionType.Unknown;
         }
 
         public override void reset()

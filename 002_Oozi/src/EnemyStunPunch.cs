@@ -186,9 +186,9 @@ namespace Oozi
 
                     // player zwrócony w kurek wroga
                     if (level.player.world.X + level.player.collisionBox.center.X > world.X + collisionBox.center.X)
-                        level.player.direction = Direction.left;
+                        level.player.direction = Direction.Left;
                     else
-                        level.player.direction = Direction.right;
+                        level.player.direction = Direction.Right;
                 }
             }
 

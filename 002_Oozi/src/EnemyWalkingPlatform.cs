@@ -173,7 +173,7 @@ namespace Oozi
         /// </summary>
         public override void execute(IRegion source, IRegion executedBy)
         {
-            if ((level.player.world.X < world.X && direction == Direction.EAST) || (level.player.world.X > world.X + collisionBox.boundingBox.Max.X && direction == Direction.WEST))
+            if ((level.player.world.X < world.X && direction == Direction.Right) || (level.player.world.X > world.X + collisionBox.boundingBox.Max.X && direction == Direction.Left))
                 if (!level.player.IsHidden())
                     canSeePlayer = true;
         }

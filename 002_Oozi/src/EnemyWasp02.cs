@@ -50,7 +50,7 @@ namespace Oozi
                 engine = new SequenceEngine(this, script, level);
             }
 
-            collisionType = CollisionType.BOUNCING;
+            collisionType = CollisionType.Solid;
         }
 
         public override void UpdateForEnemy()

@@ -294,7 +294,7 @@ namespace Oozi
                 basicEffect.Projection = camera.getProjectionMatrix();
 
                 // Only machines that can turn, and are facing left, are mirrored.
-                bool horizontalFlip =  machine.IsTurnable && machine.direction == Direction.LEFT;
+                bool horizontalFlip =  machine.IsTurnable && machine.direction == Direction.Left;
                 Matrix flip = horizontalFlip  ? Matrix.CreateReflection(new Plane(1,0,0,0)) : Matrix.Identity;
                 // Mirroring across x = 0 moves the mesh into negative x. Shifting it by the box's
                 // second corner X moves it back into place. For example, with points[1].X = 120, a

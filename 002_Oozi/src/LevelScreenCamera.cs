@@ -267,7 +267,7 @@ namespace Oozi
                 || level.WorldNumber == 4)
                 && level.player.playerHook.isLookingUp())
                 || ((level.player.currentState is PlayerThrow)
-                    && (level.player.playerThrow.ThrowDirection == Direction.UP)))
+                    && (level.player.playerThrow.ThrowDirection == Direction.Up)))
             {
                 _destinationPosition.Y = level.player.world.Y + offsetY - 50;
                 cameraState = state.lookingUp;

@@ -148,7 +148,7 @@ namespace Oozi
                                     level.player.playerThrow.SetThrowVelocity();
                                     level.player.playerThrow.SetThrowWorld();
 
-                                    if (level.player.playerThrow.ThrowDirection == Direction.UP)
+                                    if (level.player.playerThrow.ThrowDirection == Direction.Up)
                                     {
                                         world += new Vector3(8, 0, 0); //throw up offset
                                     }
@@ -204,7 +204,7 @@ namespace Oozi
                         // each frame, shifted 10 units toward the facing side.
                         world = level.player.bombWorldFromAnimation + new Vector3(-60, -60, 0);
 
-                        if (level.player.direction == Direction.RIGHT){
+                        if (level.player.direction == Direction.Right){
                             world += new Vector3(10, 0, 0);
                         }
                         else
@@ -311,11 +311,11 @@ namespace Oozi
                         level.player.getDirectionFactor() * -130 - 10 >
                         world.X + collisionBox.center.X)
                     {
-                        level.player.direction = Direction.RIGHT;
+                        level.player.direction = Direction.Right;
                     }
                     else
                     {
-                        level.player.direction = Direction.LEFT;
+                        level.player.direction = Direction.Left;
                     }
 
                     level.player.idleState.InitializeTake(this);

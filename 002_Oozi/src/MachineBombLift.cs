@@ -21,7 +21,7 @@ namespace Oozi
 			base.LoadContentForMachine();
 			collision = new Model.Region();
 			collision.type = RegionType.PLATFORM;
-			collision.shape = RegionShape.BOX;
+			collision.shape = RegionShape.Box;
 			collision.collisionBox = collisionBox;
 			// reset runs before initialWorld is saved and again after, so the stored start matches
 			// the reset pose.
@@ -38,7 +38,7 @@ namespace Oozi
 			level.collisionManager.removeCollision(collision);
 			collision.world = world;
 			collision.collisionBox = collisionBox;
-			collision.collisionType = CollisionType.STATIC;
+			collision.collisionType = CollisionType.Solid;
 			level.collisionManager.addCollision(collision);
 			UpdateAlways = false;
 		}

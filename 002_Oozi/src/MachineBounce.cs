@@ -16,7 +16,7 @@ namespace Oozi
         private AnimationDefinition ice;
         private AnimationDefinition iceToIdle;
         private AnimationDefinition actionStomp;
-        public override CollisionType collisionType { get{return CollisionType.MACHINE_SPIKE;} set{} }
+        public override CollisionType collisionType { get{return CollisionType.Unknown;} set{} }
 
         float lowBounce = 1100f;
         float highBounce = 2250f;

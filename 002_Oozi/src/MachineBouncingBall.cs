@@ -87,7 +87,7 @@ namespace Oozi
             // The collision region is built but never registered here.
             collision = new Region();
             collision.type = RegionType.COLLISION;
-            collision.shape = RegionShape.BOX;
+            collision.shape = RegionShape.Box;
             collision.collisionBox = collisionBox;
 
 

@@ -35,7 +35,7 @@ namespace Oozi
 			this.texture = this.animation.texture;
 			this.collision = new Region();
 			this.collision.type = RegionType.GROUND;
-			this.collision.shape = RegionShape.BOX;
+			this.collision.shape = RegionShape.Box;
 			this.collision.collisionBox = this.collisionBox;
 			this.FORCE_GRAVITY = 400f;
 			this.forceGravity = this.FORCE_GRAVITY;
@@ -151,7 +151,7 @@ namespace Oozi
 			}
 			this.collision.world = this.world;
 			this.collision.collisionBox = this.collisionBox;
-			this.collision.collisionType = CollisionType.COLLISION;
+			this.collision.collisionType = CollisionType.Solid;
 			level.collisionManager.addCollision(collision);
 		}
 

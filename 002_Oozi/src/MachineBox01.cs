@@ -47,7 +47,7 @@ namespace Oozi
 
             collision = new Region();
             collision.type = RegionType.Collision;
-            collision.shape = RegionShape.Ground;
+            collision.shape = RegionShape.Box;
 
             FORCE_GRAVITY = 400;
             forceGravity = FORCE_GRAVITY;
@@ -170,7 +170,7 @@ namespace Oozi
                 // The idle collision is taken out of the manager here; it is added again at
                 // landing.
                 level.collisionManager.removeCollision(collision);
-                collision.collisionType = CollisionType.Ray;
+                collision.collisionType = CollisionType.TopSolid;
             }
         }
 
@@ -191,7 +191,7 @@ namespace Oozi
             // centre, scaled -0.25 when falling right or 0.7 otherwise.
             collision.world = world + new Vector3(collisionBox.center.X*(fallRight?-0.25f:0.7f),-14,0);
             collision.collisionBox = collisionBox;
-            collision.collisionType = CollisionType.Ray;
+            collision.collisionType = CollisionType.TopSolid;
             level.collisionManager.addCollision(collision);
         }
 
@@ -211,7 +211,7 @@ namespace Oozi
                 level.player.deadState.execute(level.player.getPlayerState());
 
                 // After a kill the box collision stops colliding.
-                collision.collisionType = CollisionType.NoCollision;
+                collision.collisionType = CollisionType.Unknown;
             }
         }
 

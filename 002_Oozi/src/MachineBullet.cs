@@ -39,7 +39,7 @@ namespace Oozi
 
             collision = new Region();
             collision.type = RegionType.ENEMY;
-            collision.shape = RegionShape.Rectangle;
+            collision.shape = RegionShape.Box;
             collision.collisionBox = collisionBox;
             FORCE_GRAVITY = 400f;
             forceGravity = FORCE_GRAVITY;
@@ -243,7 +243,7 @@ namespace Oozi
             acceleration = Vector2.Zero;
             collision.world = world;
             collision.collisionBox = collisionBox;
-            collision.collisionType = CollisionType.SOLID;
+            collision.collisionType = CollisionType.Solid;
         }
         public void collisionWithRegion(IRegion region, Vector2 response)
         {

@@ -65,7 +65,7 @@ namespace Oozi
 					nextAnimation = active;
 					// Movement is frozen and the press target is placed 20 units to the side the
 					// player faces, so the press animation lines up with the button.
-					level.player.playerPressButton.targetX = this.WorldCenter.X - level.player.collisionBox.center.X - (level.player.direction == Direction.LEFT ? 20 : -20);
+					level.player.playerPressButton.targetX = this.WorldCenter.X - level.player.collisionBox.center.X - (level.player.direction == Direction.Left ? 20 : -20);
 					level.player.playerPressButton.execute(level.player.getPlayerState());
                     wasParticlePlayed = false;
 				}

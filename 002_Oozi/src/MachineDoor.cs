@@ -32,9 +32,9 @@ namespace Oozi
 
             collision = new Region();
             collision.type = RegionType.COLLISION;
-            collision.shape = RegionShape.BOX;
+            collision.shape = RegionShape.Box;
             collision.world = world;
-            collision.collisionType = CollisionType.BOUNCING;
+            collision.collisionType = CollisionType.Solid;
             // The region shares the door's box and is registered once; opening and closing only
             // toggle its dead flag.
             collision.collisionBox = collisionBox;

@@ -76,11 +76,11 @@ namespace Oozi
                 // MachineHang takes the side it hangs from. 981/982, 777 to 779 and 1006 choose
                 // their directions the same way.
                 case 739: // hang    
-                        return new MachineHang(gameObject, Direction.RIGHT);
+                        return new MachineHang(gameObject, Direction.Right);
                 case 740:
-                        return new MachineHang(gameObject, Direction.LEFT);
+                        return new MachineHang(gameObject, Direction.Left);
                 case 741:
-                        return new MachineHang(gameObject, Direction.TOP);
+                        return new MachineHang(gameObject, Direction.Up);
                 case 748: //fall
                         return new MachineFall(gameObject);
                 // The bool picks between two variants of the same class. The meaning is set inside
@@ -106,9 +106,9 @@ namespace Oozi
                 case 980:
                     return new MachineBox(gameObject);
                 case 981:
-                    return new MachineHang(gameObject, Direction.RIGHT);
+                    return new MachineHang(gameObject, Direction.Right);
                 case 982:
-                    return new MachineHang(gameObject, Direction.LEFT);
+                    return new MachineHang(gameObject, Direction.Left);
                 case 767:
                     return new MachinePlatformWall(gameObject); // platform in wall
                 case 756:
@@ -146,11 +146,11 @@ namespace Oozi
                 case 783:
                      return new MachinePlatformMove(gameObject);
                 case 777:
-                     return new MachineHang(gameObject, Direction.RIGHT);
+                     return new MachineHang(gameObject, Direction.Right);
                 case 778:
-                     return new MachineHang(gameObject, Direction.LEFT);
+                     return new MachineHang(gameObject, Direction.Left);
                 case 779:
-                     return new MachineHang(gameObject, Direction.TOP);
+                     return new MachineHang(gameObject, Direction.Up);
                 case 784:
                      return new MachineSpikeGround(gameObject);
                 case 785:
@@ -218,7 +218,7 @@ namespace Oozi
                 case 1271:
                     return new MachineCamera(gameObject);
                 case 1006:
-                    return new MachineHang(gameObject, Direction.BOTTOM);
+                    return new MachineHang(gameObject, Direction.Down);
                 case 1280:
                 case 1281:
                 case 1282:

@@ -33,14 +33,14 @@ namespace Oozi
         float particleTime;
 
         /// <summary>
-        /// Returns NONE and ignores any assigned value, so this bubble never takes part in regular
+        /// Returns Unknown and ignores any assigned value, so this bubble never takes part in regular
         /// collision handling.
         /// </summary>
         public override CollisionType collisionType
         {
             get
             {
-                return CollisionType.NONE;
+                return CollisionType.Unknown;
             }
             set
             {

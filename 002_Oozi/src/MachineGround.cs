@@ -26,9 +26,9 @@ namespace Oozi
             {
                 collision = new Region();
                 collision.type = RegionType.GROUND;
-                collision.shape = RegionShape.RECTANGLE;
+                collision.shape = RegionShape.Box;
                 collision.world = world;
-                collision.collisionType = CollisionType.BOTH;
+                collision.collisionType = CollisionType.Solid;
                 collision.collisionBox = collisionBox;
                 level.collisionManager.addCollision(collision);
             }

@@ -37,7 +37,7 @@ namespace Oozi
 
             collision = new Region();
             collision.type = RegionType.GROUND;
-            collision.shape = RegionShape.BOX;
+            collision.shape = RegionShape.Box;
             collision.collisionBox = this.collisionBox;
             // reset runs before and after the script values are read; only the second run follows
             // initialWorld and the script settings.
@@ -56,7 +56,7 @@ namespace Oozi
             level.collisionManager.removeCollision(collision);
             this.collision.world = this.world;
             this.collision.collisionBox = this.collisionBox;
-            this.collision.collisionType = CollisionType.COLLISION;
+            this.collision.collisionType = CollisionType.Solid;
             level.collisionManager.addCollision(collision);
             UpdateAlways = false;
             isUp = false;

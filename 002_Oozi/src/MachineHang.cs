@@ -32,7 +32,7 @@ namespace Oozi
         {
             get
             {
-                return CollisionType.person;
+                return CollisionType.Unknown;
             }
             set
             {
@@ -103,44 +103,44 @@ namespace Oozi
             // direction. Worlds other than 2, 3 and 4 use zero.
             if (level.WorldNumber == 2)
             {
-                if (direction == Direction.LEFT)
+                if (direction == Direction.Left)
                 {
                     o = new Vector3(-55, 15, 0);
                 }
-                else if (direction == Direction.RIGHT)
+                else if (direction == Direction.Right)
                 {
                     o = new Vector3(55, 15, 0);
                 }
                 else
-                    o = new Vector3(level.player.direction == Direction.RIGHT ? 10 : 15, 60, 0);
+                    o = new Vector3(level.player.direction == Direction.Right ? 10 : 15, 60, 0);
             }
 
 
             if (level.WorldNumber == 3)
             {
-                if (direction == Direction.LEFT)
+                if (direction == Direction.Left)
                 {
                     o = new Vector3(-52, 0, 0);
                 }
-                else if (direction == Direction.RIGHT)
+                else if (direction == Direction.Right)
                 {
                     o = new Vector3(52, 4, 0);
                 }
                 else
-                    o = new Vector3(level.player.direction == Direction.RIGHT ? 10 : 15, 60, 0);
+                    o = new Vector3(level.player.direction == Direction.Right ? 10 : 15, 60, 0);
             }
 
             if (level.WorldNumber == 4)
             {
-                if (direction == Direction.LEFT)
+                if (direction == Direction.Left)
                 {
                     o = new Vector3(-52, 9, 0);
                 }
-                else if (direction == Direction.RIGHT)
+                else if (direction == Direction.Right)
                 {
                     o = new Vector3(52, 10, 0);
                 }
-                else if (direction == Direction.UP)
+                else if (direction == Direction.Up)
                 {
                     o = new Vector3(10, 60, 0);
                 }
@@ -190,12 +190,12 @@ namespace Oozi
 
                         // The offset is mirrored on X by direction, e.g. -14 for LEFT and +14 for
                         // RIGHT.
-                        Vector3 particleOffset = new Vector3(-14 * (this.direction == Direction.RIGHT ? -1 : 1), -2, 0);
+                        Vector3 particleOffset = new Vector3(-14 * (this.direction == Direction.Right ? -1 : 1), -2, 0);
 
                         //adjust particle for W4 hook claws
-                        if (this.direction == Direction.UP)
+                        if (this.direction == Direction.Up)
                             particleOffset = new Vector3(15, 20, 0);
-                        if (this.direction == Direction.DOWN)
+                        if (this.direction == Direction.Down)
                             particleOffset = new Vector3(-12, 15, 0);
 
                         TheGame.Get.ParticleManager.TriggerParticle("hookCatch", this.world + this.collisionBox.center + particleOffset);
@@ -217,12 +217,12 @@ namespace Oozi
                             this.animation = idle;
                         }
 
-                        Vector3 particleOffset = new Vector3(-20 * (this.direction == Direction.RIGHT ? -1 : 1), 9, 0);
+                        Vector3 particleOffset = new Vector3(-20 * (this.direction == Direction.Right ? -1 : 1), 9, 0);
 
                         //adjust particle for W4 hook claws
-                        if (this.direction == Direction.UP)
+                        if (this.direction == Direction.Up)
                             particleOffset = new Vector3(15, 30, 0);
-                        if (this.direction == Direction.DOWN)
+                        if (this.direction == Direction.Down)
                             particleOffset = new Vector3(-12, 57, 0);
 
                         TheGame.Get.ParticleManager.TriggerParticle("hookRelease", this.world + this.collisionBox.center + particleOffset);

@@ -21,7 +21,7 @@ namespace Oozi
 		{
 			get
 			{
-				return CollisionType.ground;
+				return CollisionType.TopSolid;
 			}
 			set
 			{

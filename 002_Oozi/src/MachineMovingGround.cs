@@ -38,7 +38,7 @@ namespace Oozi
 			base.LoadContentForMachine();
 			collision = new Region();
 			collision.type = RegionType.OBSTACLE;
-			collision.shape = RegionShape.BOX;
+			collision.shape = RegionShape.Box;
 			collision.collisionBox = this.collisionBox;
 			reset();
 			earlyDraw = true;
@@ -82,7 +82,7 @@ namespace Oozi
 			level.collisionManager.removeCollision (collision);
 			collision.world = this.world;
 			collision.collisionBox = this.collisionBox;
-			collision.collisionType = CollisionType.STATIC;
+			collision.collisionType = CollisionType.Solid;
 			level.collisionManager.addCollision (collision);
 		}
 

@@ -11,7 +11,7 @@ public float forceGravity { get; set; }
 	public float MOVE_SPEED { get; set; }
 	public Vector2 translation { get; set; }
 	/** collisionType es opcional, por defecto su valor es 0 y no implica collision */
-	public override CollisionType collisionType { get { return CollisionType.NONE; } set { } }
+	public override CollisionType collisionType { get { return CollisionType.TopSolid; } set { } }
 
 	public MachinePlatformMove (ModelGameObject gameObject) : base (gameObject)
 	{

@@ -25,7 +25,7 @@ namespace Oozi
         public float forceGravity { get; set; }
         public float MOVE_SPEED { get; set; }
         public Vector2 translation { get; set; }
-        public override CollisionType collisionType { get { return CollisionType.NONE; } set { } }
+        public override CollisionType collisionType { get { return CollisionType.TopSolid; } set { } }
         /// <summary>
         /// Time into a transition animation at which collision flips off or on, so the platform
         /// stays solid partway through turning.

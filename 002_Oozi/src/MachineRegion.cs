@@ -41,7 +41,7 @@ namespace Oozi
             if (mr != null)
                 foreach (string m in mr)
                     return Utils.parseDirectionByX(m);
-            return Direction.LEFT;
+            return Direction.Left;
 
         }
         public float[] loadTimeSequence()

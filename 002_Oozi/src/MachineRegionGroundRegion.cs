@@ -18,7 +18,7 @@ namespace Oozi
         {
             this.level = (Level)level;
             type = RegionType.GROUND_UP;
-            collisionType = CollisionType.COLLISION;
+            collisionType = CollisionType.TopSolid;
             level.addCollision(this);
         }
 

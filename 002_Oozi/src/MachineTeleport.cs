@@ -93,7 +93,7 @@ namespace Oozi
 
                 // The prompt appears only while idle, with the player alive, standing within the
                 // area CollisionUtils.isUnder checks, and facing west.
-                if (animation == idle && !level.player.die && !level.player.dead && CollisionUtils.isUnder(world + collisionBox.center, level.player.world + level.player.collisionBox.center, 100, 200) && level.player.direction == Direction.WEST)
+                if (animation == idle && !level.player.die && !level.player.dead && CollisionUtils.isUnder(world + collisionBox.center, level.player.world + level.player.collisionBox.center, 100, 200) && level.player.direction == Direction.Left)
                 {
                     level.actionButtonMarker.markerActive = true;
                     level.actionButtonMarker.show(this.WorldCenter + new Vector3(-96, -115, 0));

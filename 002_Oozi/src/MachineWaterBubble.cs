@@ -32,8 +32,8 @@ namespace Oozi
         {
             get
             {
-                // The type is always Intruder; assignments are ignored.
-                return CollisionType.Intruder;
+                // The type is always Solid, so any contact reaches onEnter; assignments are ignored.
+                return CollisionType.Solid;
             }
             set
             {

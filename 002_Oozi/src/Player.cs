@@ -1670,7 +1670,7 @@ namespace Oozi
         /// </summary>
         public virtual void collisionWithRegion(IRegion region, Vector2 response)
         {
-            if (region != null && isSlipperyArea && region is Region && region.shape == RegionShape.Slope)
+            if (region != null && isSlipperyArea && region is Region && region.shape == RegionShape.Poly)
             {
                 Region slopeRegion = region as Region;
 

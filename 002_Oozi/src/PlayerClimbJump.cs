@@ -46,8 +46,8 @@ namespace Oozi {
                 player.velocity = Vector2.Zero;
             }
 
-            if (player.InputMoveLeft) player.direction = Direction.West;
-            if (player.InputMoveRight) player.direction = Direction.East;
+            if (player.InputMoveLeft) player.direction = Direction.Left;
+            if (player.InputMoveRight) player.direction = Direction.Right;
         }
 
         protected override void UpdateState(float timeUnit) {

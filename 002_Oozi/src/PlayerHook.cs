@@ -83,7 +83,7 @@ namespace Oozi
 			jumpToHookUp = player.loadAnimation ("Jump_To_HookUp");
 			// This reads hookDirection at load time, so it only applies if the direction was set
 			// before content is loaded; initialize sets the animation again on every entry.
-			if (hookDirection == Direction.DOWN) {
+			if (hookDirection == Direction.Down) {
 				stateAnimation = HookUp;
 			}
 			// The HookUp idle, turn and look animations exist only for world 4. Elsewhere those
@@ -152,13 +152,13 @@ namespace Oozi
 		{
 			// Side hooks face the player away from the wall: a LEFT hook turns the player RIGHT,
 			// anything else LEFT. UP and DOWN hooks keep the current facing.
-			if (hookDirection != Direction.UP && hookDirection != Direction.DOWN) {
-				if (hookDirection == Direction.LEFT)
-					player.direction = Direction.RIGHT;
-				else if (hookDirection == Direction.UP)
-					player.direction = Direction.RIGHT;
+			if (hookDirection != Direction.Up && hookDirection != Direction.Down) {
+				if (hookDirection == Direction.Left)
+					player.direction = Direction.Right;
+				else if (hookDirection == Direction.Up)
+					player.direction = Direction.Right;
 				else
-					player.direction = Direction.LEFT;
+					player.direction = Direction.Left;
 				stateAnimation = Hook;
 			}else{
 				stateAnimation = HookUp;
@@ -169,7 +169,7 @@ namespace Oozi
 			jumpInitialized = false;
 			// Only Jump, Fall and Wall have entry animations for side hooks; entering from any
 			// other state keeps whatever animation was set before.
-			if (hookDirection != Direction.UP && hookDirection != Direction.DOWN) {
+			if (hookDirection != Direction.Up && hookDirection != Direction.Down) {
 				if (previouseState == PlayerState.Jump) {
 					animation = jumpToHook;
 				}
@@ -221,7 +221,7 @@ namespace Oozi
 					if (isJump() && InputModule.Get.MainController.getBool(2,true) ) {
 				
 						jumpInitialized = true;
-						if (JumpDirection == Direction.LEFT || JumpDirection == Direction.RIGHT) {
+						if (JumpDirection == Direction.Left || JumpDirection == Direction.Right) {
 							if (animation == hookUpIdleDir) {
 								animation = hookUpIdleDirToJump;
 							} else if (animation == hookUpIdleDir2) {
@@ -231,7 +231,7 @@ namespace Oozi
 							}
 							animationTime = 0;
 						}
-						if (JumpDirection == Direction.UP) {
+						if (JumpDirection == Direction.Up) {
 							if (animation == hookUpIdleUp) {
 								animation = hookUpIdleUpToJump;
 							} else {
@@ -239,7 +239,7 @@ namespace Oozi
 							}
 							animationTime = 0;
 						}
-						if (JumpDirection == Direction.DOWN) {
+						if (JumpDirection == Direction.Down) {
 							if (animation == hookUpIdleDown) {
 								animation = hookUpIdleDownToFall;
 							} else {
@@ -260,35 +260,35 @@ namespace Oozi
 
 
 				animationTime = 0;
-				JumpDirection = Direction.DOWN;
+				JumpDirection = Direction.Down;
 			}
-			if (hookDirection == Direction.UP && animation == HookUp && player.RawInputMoveDown ) {
+			if (hookDirection == Direction.Up && animation == HookUp && player.RawInputMoveDown ) {
 				PlayAnimation (hookUpToHookUpIdleDown, hookUpIdleDown);
-				JumpDirection = Direction.DOWN;
+				JumpDirection = Direction.Down;
 			}
-			if ((hookDirection == Direction.LEFT || hookDirection == Direction.RIGHT) && animation == Hook) {
+			if ((hookDirection == Direction.Left || hookDirection == Direction.Right) && animation == Hook) {
 				// Pressing toward the hook's own side starts the sideways jump pose, so the jump
 				// goes away from the wall.
-				if (hookDirection == Direction.LEFT ? player.RawInputMoveLeft : player.RawInputMoveRight) {
+				if (hookDirection == Direction.Left ? player.RawInputMoveLeft : player.RawInputMoveRight) {
 					if (animation == Hook) {
 						animation = HookToHookJumpDirIdle;	
 					}
 					animationTime = 0;
-					JumpDirection = hookDirection == Direction.LEFT ? Direction.LEFT : Direction.RIGHT;
+					JumpDirection = hookDirection == Direction.Left ? Direction.Left : Direction.Right;
 				}
 			}
-			if (hookDirection == Direction.UP && animation == HookUp) {
+			if (hookDirection == Direction.Up && animation == HookUp) {
 				// On an UP hook, pressing against the facing leans for a jump to the opposite
 				// side.
-				if (player.direction == Direction.LEFT ? player.RawInputMoveRight : player.RawInputMoveLeft) {
+				if (player.direction == Direction.Left ? player.RawInputMoveRight : player.RawInputMoveLeft) {
 					PlayAnimation (hookUpToHookUpIdleDir, hookUpIdleDir);
-					JumpDirection = player.direction == Direction.LEFT ? Direction.RIGHT : Direction.LEFT;
+					JumpDirection = player.direction == Direction.Left ? Direction.Right : Direction.Left;
 				}
 			}
-			if (animation == HookUp && hookDirection == Direction.UP) {
+			if (animation == HookUp && hookDirection == Direction.Up) {
 				// Pressing along the facing uses the second directional pose instead, and the jump
 				// keeps the current facing.
-				if (player.RawInputMoveLeft && player.direction == Direction.LEFT || player.RawInputMoveRight && player.direction == Direction.RIGHT) {
+				if (player.RawInputMoveLeft && player.direction == Direction.Left || player.RawInputMoveRight && player.direction == Direction.Right) {
 					PlayAnimation (hookUpIdleToHookUpIdleDir2, hookUpIdleDir2);
 					JumpDirection = player.direction;
 				}
@@ -298,10 +298,10 @@ namespace Oozi
 			if (animation == hookUpToTurnHookUp && isAnimationEnd()) {
 				animation = TurnHookUp;
 				animationTime = 0;
-				if (player.direction == Direction.LEFT) {
-					player.direction = Direction.RIGHT;
+				if (player.direction == Direction.Left) {
+					player.direction = Direction.Right;
 				} else {
-					player.direction = Direction.LEFT;
+					player.direction = Direction.Left;
 				}
 			}
 			if (animation == TurnHookUp && isAnimationEnd()) {
@@ -315,16 +315,16 @@ namespace Oozi
 			if (animation == Hook && player.RawInputMoveUp) {
 				animation = HookToHookJumpUpIdle;
 				animationTime = 0;
-				JumpDirection = Direction.UP;
+				JumpDirection = Direction.Up;
 			}
 			if (animation == HookUp && player.RawInputMoveUp) {
-				if (hookDirection == Direction.DOWN) {
+				if (hookDirection == Direction.Down) {
 					animation = HookUpToHookUpHide;
 					animationTime = 0;
 				}
-				if (hookDirection == Direction.UP) {
+				if (hookDirection == Direction.Up) {
 					PlayAnimation (hookUpToHookUpIdleUp, hookUpIdleUp);
-					JumpDirection = Direction.UP;
+					JumpDirection = Direction.Up;
 					dontRepeat = true;
 				}
 			}
@@ -367,28 +367,28 @@ namespace Oozi
 				PlayAnimation(hookUpIdleDownToHookUp,HookUp);
 				dontRepeat = false;
 			}
-			if (animation == HookJumpDirIdle && hookDirection != Direction.UP) {
-				if (!(hookDirection == Direction.LEFT ? player.RawInputMoveLeft : player.RawInputMoveRight)) {
+			if (animation == HookJumpDirIdle && hookDirection != Direction.Up) {
+				if (!(hookDirection == Direction.Left ? player.RawInputMoveLeft : player.RawInputMoveRight)) {
 					animation = HookJumpDirIdleToHook;
 					animationTime = 0;
 					dontRepeat = false;
 				}
 			}
-			if (animation == HookJumpDirIdle && hookDirection == Direction.UP) {
-				if (!(player.direction == Direction.RIGHT ? player.RawInputMoveLeft : player.RawInputMoveRight)) {
+			if (animation == HookJumpDirIdle && hookDirection == Direction.Up) {
+				if (!(player.direction == Direction.Right ? player.RawInputMoveLeft : player.RawInputMoveRight)) {
 					animation = HookJumpDirIdleToHook;
 					animationTime = 0;
 					dontRepeat = false;
 				}
 			}
 			if (animation == hookUpIdleDir) {
-				if (!(player.direction == Direction.RIGHT ? player.RawInputMoveLeft : player.RawInputMoveRight)) {
+				if (!(player.direction == Direction.Right ? player.RawInputMoveLeft : player.RawInputMoveRight)) {
 					PlayAnimation (hookUpIdleDirToHookUp, HookUp);
 					dontRepeat = true;
 				}
 			}
 			if (animation == hookUpIdleDir2) {
-				if (!(player.direction == Direction.LEFT ? player.RawInputMoveLeft : player.RawInputMoveRight)) {
+				if (!(player.direction == Direction.Left ? player.RawInputMoveLeft : player.RawInputMoveRight)) {
 					PlayAnimation (hookUpIdleDir2ToHookUp, HookUp);
 					dontRepeat = true;
 				}
@@ -411,30 +411,30 @@ namespace Oozi
 			// Leaving runs once a jump was accepted and any other animation is showing, which
 			// covers both the frame of acceptance and the frames after it, or at once when down is
 			// held on a HookUp that is not an UP hook.
-			if ((animation != HookJumpDirIdleToJump && animation != HookJumpUpIdleToJump && animation != hookUpIdleUpToJump && animation != HookFallIdleToFall && animation != hookUpIdleDownToFall && animation != hookUpIdleDirToJump && animation != hookUpIdleDir2ToJump&& jumpInitialized) || ( animation == HookUp && hookDirection != Direction.UP && player.RawInputMoveDown)) {
+			if ((animation != HookJumpDirIdleToJump && animation != HookJumpUpIdleToJump && animation != hookUpIdleUpToJump && animation != HookFallIdleToFall && animation != hookUpIdleDownToFall && animation != hookUpIdleDirToJump && animation != hookUpIdleDir2ToJump&& jumpInitialized) || ( animation == HookUp && hookDirection != Direction.Up && player.RawInputMoveDown)) {
 				player.forceJump = 0;
 				player.forceGravity = 0;
 				// A short cooldown keeps the player from latching straight back onto the hook just
 				// left.
 				player.hookCooldown = 0.2f;
-				if (JumpDirection != Direction.DOWN) {
+				if (JumpDirection != Direction.Down) {
 					if (animation != HookUp || !player.RawInputMoveDown) {
 						player.jumpState.execute(state);
 						// An upward jump keeps the velocity the jump state gives it; only sideways
 						// jumps are overridden below.
-						if (JumpDirection == Direction.UP) {
+						if (JumpDirection == Direction.Up) {
 							return;
 						}
 						// From a side hook the player is thrown away from the wall at twice the
 						// air speed, the facing is flipped, and steering stays off for 0.17 s.
-						if (hookDirection != Direction.UP) {
+						if (hookDirection != Direction.Up) {
 							player.enableControlAfterTime = 0.17f;
 							player.velocity = new Vector2 (-Configuration.PLAYER_AIR_MAX_SPEED * 2.0f * player.getDirectionFactor (), -2160f);
 							player.DisableMovementLeftRight = true;
-							if (player.direction == Direction.LEFT) {
-								player.direction = Direction.RIGHT;
+							if (player.direction == Direction.Left) {
+								player.direction = Direction.Right;
 							} else {
-								player.direction = Direction.LEFT;
+								player.direction = Direction.Left;
 							}
 						} else {
 							// From an UP hook, jumping against the facing flips the facing;
@@ -444,10 +444,10 @@ namespace Oozi
 								player.enableControlAfterTime = 0.17f;
 								player.velocity = new Vector2 (-Configuration.PLAYER_AIR_MAX_SPEED * 2.9f * player.getDirectionFactor (), -3360f);
 								player.DisableMovementLeftRight = true;
-								if (player.direction == Direction.LEFT) {
-									player.direction = Direction.RIGHT;
+								if (player.direction == Direction.Left) {
+									player.direction = Direction.Right;
 								} else {
-									player.direction = Direction.LEFT;
+									player.direction = Direction.Left;
 								}
 							} else {
 								player.enableControlAfterTime = 0.17f;

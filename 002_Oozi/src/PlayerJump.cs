@@ -83,7 +83,7 @@ namespace Oozi
 			case PlayerState.Hook:
 					// The bounce force depends on the hook's jump direction, vertical for UP and
 					// horizontal otherwise.
-					if(player.playerHook.JumpDirection == Direction.UP){
+					if(player.playerHook.JumpDirection == Direction.Up){
 						player.forceBounce = Configuration.MACHINE_HOOK_JUMP_VERTICAL;
 					}else{
 						player.forceBounce = Configuration.MACHINE_HOOK_JUMP_HORIZONTAL;
@@ -213,13 +213,13 @@ namespace Oozi
             if (player.InputMoveLeft && player.velocity.X > 0)
             {
                 player.velocity = new Vector2(-0.01f, player.velocity.Y);
-                player.direction = Direction.LEFT;
+                player.direction = Direction.Left;
             }
 
             if (player.InputMoveRight && player.velocity.X < 0)
             {
                 player.velocity = new Vector2(0.01f, player.velocity.Y);
-                player.direction = Direction.RIGHT;
+                player.direction = Direction.Right;
             }
         }
     }

@@ -58,13 +58,13 @@ namespace Oozi
             throwInitialized = false;
 
             // Set up entry animation
-            if (ThrowDirection == Direction.UP)
+            if (ThrowDirection == Direction.Up)
             {
                 stateAnimation = throwUpIdle;
                 animation = takeIdleToThrowUpIdle;
                 dontRepeat = false;
             }
-            else if (ThrowDirection == Direction.NONE)
+            else if (ThrowDirection == Direction.None)
             {
                 // With no direction, aiming is skipped. throwInitialized is set so the next update
                 // goes straight to the release branch and drops the item.
@@ -102,7 +102,7 @@ namespace Oozi
                 {
                     if (player.RawInputMoveUp)
                     {
-                        ThrowDirection = Direction.UP;
+                        ThrowDirection = Direction.Up;
                         animation = takeIdleToThrowUpIdle;
                         animationTime = 0f;
                     }
@@ -138,7 +138,7 @@ namespace Oozi
                 animationTime = 0f;
                 // Facing flips only here, when TurnTake ends. ThrowDirection was already set to
                 // the new side when the turn began.
-                player.direction = (player.direction == Direction.RIGHT ? Direction.LEFT : Direction.RIGHT);
+                player.direction = (player.direction == Direction.Right ? Direction.Left : Direction.Right);
             }
 
             if (animation == turnTakeToThrowDirIdle && isAnimationEnd())
@@ -171,8 +171,8 @@ namespace Oozi
                         }
 
                         if (animation == throwDirIdle)
-                            if ((player.RawInputMoveLeft && player.direction == Direction.RIGHT) ||
-                                (player.RawInputMoveRight && player.direction == Direction.LEFT))
+                            if ((player.RawInputMoveLeft && player.direction == Direction.Right) ||
+                                (player.RawInputMoveRight && player.direction == Direction.Left))
                             {
                                 // Obrat doleva/doprava - Turning player (Throw animation)
                                 animation = throwDirIdleToTurnTake;
@@ -180,14 +180,14 @@ namespace Oozi
                                 dontRepeat = true;
                                 // The new throw side is the opposite of the current facing,
                                 // because player.direction has not flipped yet.
-                                ThrowDirection = (player.direction == Direction.RIGHT ? Direction.LEFT : Direction.RIGHT);
+                                ThrowDirection = (player.direction == Direction.Right ? Direction.Left : Direction.Right);
                             }
-                        if ((player.RawInputMoveRight && player.direction == Direction.RIGHT) ||
-                            (player.RawInputMoveLeft && player.direction == Direction.LEFT))
+                        if ((player.RawInputMoveRight && player.direction == Direction.Right) ||
+                            (player.RawInputMoveLeft && player.direction == Direction.Left))
                         {
                             // HODIT HORE DOLEVA/DOPRAVA
 
-                            if (ThrowDirection == Direction.UP)
+                            if (ThrowDirection == Direction.Up)
                             {
                                 animation = throwUpIdleToThrowDirIdle;
                                 animationTime = 0f;
@@ -197,29 +197,29 @@ namespace Oozi
                                 ThrowDirection = player.direction;
                             }
                         }
-                        if ((player.RawInputMoveRight && player.direction == Direction.LEFT) ||
-                            (player.RawInputMoveLeft && player.direction == Direction.RIGHT))
+                        if ((player.RawInputMoveRight && player.direction == Direction.Left) ||
+                            (player.RawInputMoveLeft && player.direction == Direction.Right))
                         {
                             // HODIT HORE TAM KAM SE HLEDI
-                            if (ThrowDirection == Direction.UP)
+                            if (ThrowDirection == Direction.Up)
                             {
                                 animation = throwUpIdleToTurnTake;
                                 animationTime = 0f;
                                 dontRepeat = true;
                                 // Pressing away while aiming up turns the player and aims sideways
                                 // toward the new side.
-                                ThrowDirection = (player.direction == Direction.RIGHT ? Direction.LEFT : Direction.RIGHT);
+                                ThrowDirection = (player.direction == Direction.Right ? Direction.Left : Direction.Right);
                             }
                         }
                     }
 
                     // Pressing up while aiming sideways switches to an upward aim.
-                    if (player.RawInputMoveUp && ThrowDirection != Direction.UP)
+                    if (player.RawInputMoveUp && ThrowDirection != Direction.Up)
                     {
                         animation = throwDirIdleToThrowUpIdle;
                         animationTime = 0f;
                         dontRepeat = true;
-                        ThrowDirection = Direction.UP;
+                        ThrowDirection = Direction.Up;
                     }
                 }
                 else
@@ -227,7 +227,7 @@ namespace Oozi
                     // From the next update on, the release branch runs and this input handling is
                     // skipped.
                     throwInitialized = true;
-                    if (ThrowDirection == Direction.UP)
+                    if (ThrowDirection == Direction.Up)
                     {
                         animationTime = 0f;
                         animation = throwUpToIdle;
@@ -250,7 +250,7 @@ namespace Oozi
                 {
                     player.carriedItem.dead = false;
                     SetThrowWorld();
-                    if (ThrowDirection != Direction.NONE)
+                    if (ThrowDirection != Direction.None)
                     {
                         SetThrowVelocity();
                         player.carriedItem.stage = MachineCarriedItem.Stage.Thrown;
@@ -283,7 +283,7 @@ namespace Oozi
             // An upward throw is 1000 straight along -Y. A sideways throw is 430 horizontally,
             // signed by getDirectionFactor(), plus 650 along -Y. For example, a factor of -1 gives
             // (-430, -650).
-            if (ThrowDirection == Direction.UP)
+            if (ThrowDirection == Direction.Up)
                 player.carriedItem.velocity = new Vector2(0, -1000);
             else
                 player.carriedItem.velocity = new Vector2(430 * player.getDirectionFactor(), -650);

@@ -77,8 +77,8 @@ namespace Oozi {
         }
 
         public override void update(float timeUnit) {
-            if (move.X > 0) enemy.direction = Direction.East;
-            if (move.X < 0) enemy.direction = Direction.West;
+            if (move.X > 0) enemy.direction = Direction.Right;
+            if (move.X < 0) enemy.direction = Direction.Left;
             
             g += timeUnit;
             
@@ -126,8 +126,8 @@ namespace Oozi {
             Vector2 moveVec = (pos-old).toVector2();
 
             
-            if (moveVec.X > 0) enemy.direction = Direction.East;
-            if (moveVec.X < 0) enemy.direction = Direction.West;
+            if (moveVec.X > 0) enemy.direction = Direction.Right;
+            if (moveVec.X < 0) enemy.direction = Direction.Left;
 
             enemy.translation = new Vector2(moveVec.X,moveVec.Y) * timeUnit;
             enemy.world = pos;
@@ -152,7 +152,7 @@ namespace Oozi {
         }
 
         public override void init() {
-            enemy.direction = (speed > 0) ? Direction.East : Direction.West;
+            enemy.direction = (speed > 0) ? Direction.Right : Direction.Left;
             enemy.forceGravity = 0;
             enemy.forceJump = jumpForce;
             if (enemy is JumpSequence) {
