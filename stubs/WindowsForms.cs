@@ -1,6 +1,7 @@
-// Stand-in for the parts of System.Windows.Forms that TheGame and Program call; Windows Forms
+// Stand-in for the parts of System.Windows.Forms that the game calls; Windows Forms
 // does not exist for .NET on Linux. A Form here is the game's own MonoGame window: its border
-// style sets GameWindow.IsBorderless, and MessageBox writes the message to standard error.
+// style sets GameWindow.IsBorderless, MessageBox writes the message to standard error, and
+// Application.StartupPath is the folder the game runs from.
 using System;
 using Microsoft.Xna.Framework;
 
@@ -37,6 +38,13 @@ namespace System.Windows.Forms
     public FormBorderStyle FormBorderStyle {
       get { return window.IsBorderless ? FormBorderStyle.None : FormBorderStyle.Fixed3D; }
       set { window.IsBorderless = value == FormBorderStyle.None; }
+    }
+  }
+
+  public static class Application
+  {
+    public static string StartupPath {
+      get { return AppContext.BaseDirectory.TrimEnd('/'); }
     }
   }
 
