@@ -14,6 +14,11 @@ namespace IndieEngine.Components.D2
     /// </summary>
     public class D2GameScreenElement : D2Group
     {
+        /// <summary>
+        /// Clip indices of a [Show, Idle, Hide] element; ENDED is past the last clip.
+        /// </summary>
+        public enum States { SHOW, IDLE, HIDE, ENDED }
+
         private GameScreenElement gameScreenElement;
         public GameScreenElement GameScreenElement { get { return gameScreenElement; } set{gameScreenElement = value; 
         // The null check runs after assignment, so a failed set still leaves the field null; Size
