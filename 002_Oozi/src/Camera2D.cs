@@ -118,7 +118,7 @@ namespace Oozi
 			// This block works out a smoothed Y, but the next region overwrites _position with the
 			// player centre.
 			oldPositionForCamera = newPositionForCamera;
-			newPositionForCamera = level.player.world.convertToVector2();
+			newPositionForCamera = Utils.convertToVector2(level.player.world);
 			
 			//Aceptable distance
 			if(distanceToPlayerPlane > 2000)
@@ -166,7 +166,7 @@ namespace Oozi
 				newPositionForCamera.Y -= displacementMovement;
 			}
 
-			_position = new Vector2(newPositionForCamera.X, MathHelper.Lerp(_position.Y, newPositionForCamera.Y, _moveSpeed * timeUnit)).getIntVector();
+			_position = Utils.getIntVector(new Vector2(newPositionForCamera.X, MathHelper.Lerp(_position.Y, newPositionForCamera.Y, _moveSpeed * timeUnit)));
 #endregion
 			
 			
@@ -174,7 +174,7 @@ namespace Oozi
 			
 			// This overwrites the result above, so the camera sits on the player's collision
 			// centre before clamping.
-			_position = (level.player.world + level.player.collisionBox.center).convertToVector2().getIntVector();
+			_position = Utils.getIntVector(Utils.convertToVector2(level.player.world + level.player.collisionBox.center));
 			leftTopCornerOfView = new Vector3(_position.X - playerViewSize.X / 2, _position.Y - playerViewSize.Y / 2, 0);
 			rightBottomCornerOfView = new Vector3(_position.X + playerViewSize.X / 2, _position.Y +  playerViewSize.Y / 2, 0);
 			

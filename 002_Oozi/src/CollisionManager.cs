@@ -229,8 +229,8 @@ namespace Oozi
         {
             // Clouds are one-way: they hold only while falling (jump under gravity) and with the
             // object's bottom no more than 5 units into the cloud top.
-            return (RegionType.Ground == region.type
-                || ((RegionType.Cloud == region.type) && (przedmiot.forceJump < przedmiot.forceGravity)
+            return (RegionType.Collision == region.type
+                || ((RegionType.TopSolid == region.type) && (przedmiot.forceJump < przedmiot.forceGravity)
                 && ((region.collisionBox.boundingBox.Min - tymczasowyBoundingBoxDlaPrzedmiotu.Max).Y) > -5));
         }
 

@@ -4,8 +4,6 @@ using System.Xml.Serialization;
 using IndieEngine;
 using IndieEngine.Components;
 using IndieEngine.Components.D2;
-using IndieEngine.Components.D2.D2DrawableComponents;
-using IndieEngine.GraphicsModule;
 using Microsoft.Xna.Framework.Graphics;
 
 #endregion

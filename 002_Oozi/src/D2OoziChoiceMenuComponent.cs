@@ -15,6 +15,9 @@ namespace Oozi
     /// </summary>
     public class D2OoziChoiceMenuComponent : UIMenuComponent
     {
+        // Clips of CreateButtonBackground: INACTIVE = Show (then Normal), GONE = Hide.
+        public enum ChoiceStates { INACTIVE = 4, GONE = 5 }
+
         public D2Group optionsGroup;
 
         protected float OptionHeight = 50;

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 
 using Oozi.Model;
 
-using IndieEngine.Object;
 
 namespace Oozi{
 	

@@ -26,6 +26,7 @@ namespace Oozi
         private float _forceGravity;
         public float forceGravity { get { return _forceGravity; } set { _forceGravity = value; } }
         public float FORCE_GRAVITY { get; set; }
+        public bool enabled { get; set; }
         public float MOVE_SPEED { get; set; }
         public float Scale { get; protected set; }
         protected float _protectionTime = 0;
@@ -181,7 +182,7 @@ namespace Oozi
                         TheGame.Get.ParticleManager.TriggerParticle("arcade50", world + collisionBox.center);
                     }
                 }
-                level.playSound(deathSound, world);
+                if (deathSound != null) level.playSound(deathSound, world);
             }
         }
 
@@ -548,7 +549,7 @@ namespace Oozi
 
         public void turnOverIfCollisionWithRegion(IRegion region)
         {
-            if (region.type == RegionType.TURN && !ignoreTurnRegion)
+            if (region.type == RegionType.EnemyTurn && !ignoreTurnRegion)
             {
                 Vector3 v = world - region.world;
                 BoundingBox box = Utils.moveBoundingBox(collisionBox.boundingBox, v);

@@ -16,7 +16,7 @@ namespace Oozi
 			stomp = loadAnimation("Hit");
 			startAnimation = fly;
 			flyParticle = "batFly";
-			e = "batRemove";
+			deathParticle = "batRemove";
 			deathByStompParticle = "batRemove";
 			deathAnimation = loadAnimation("hit");
 			

@@ -1,4 +1,3 @@
-using TheGame;
 using Microsoft.Xna.Framework;
 using Oozi.Model;
 
@@ -22,8 +21,8 @@ public class EnemyBoost : Enemy {
         move = loadAnimation("move");
         run = loadAnimation("run");
         deathAnimation = loadAnimation("Dead");
-        destroySound = null;
-        removeParticle = "rockMonster05Remove";
+        deathSound = null;
+        deathParticle = "rockMonster05Remove";
 
         startAnimation = move;
         MOVE_SPEED = 250f;

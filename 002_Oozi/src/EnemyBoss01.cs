@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
+using IndieEngine;
 using IndieEngine.Components;
 using IndieEngine.Components.D2;
-using IndieEngine.Factories;
 using Microsoft.Xna.Framework;
-using Oozi.Factories;
 using Oozi.Model;
 
 namespace Oozi

@@ -5,11 +5,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using IndieEngine.Components;
 using Oozi.Model;
-using IndieEngine.SingleCamera;
 using IndieEngine;
 using IndieEngine.Components.D2;
-using IndieEngine.GlobalHighScore;
-using IndieEngine.IO;
 namespace Oozi
 {
     /// <summary>

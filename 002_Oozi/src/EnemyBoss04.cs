@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using IndieEngine;
-using IndieEngine.AbstractDisplay;
 using IndieEngine.Components;
 using IndieEngine.Components.D2;
 using System.Collections.Generic;

@@ -58,7 +58,7 @@ namespace Oozi
 		    modelGameObject.id = -(20000 + dynamicObjectCount);
 			modelGameObject.definitionId = definitionID;
 			modelGameObject.world = ownerGameObject.world + new Vector3(64f, 18f, 0f);
-			modelGameObject.type = RegionType.ENEMY;
+			modelGameObject.type = RegionType.Object;
 			EnemyBullet enemyBullet = new EnemyBullet(modelGameObject);
 			enemyBullet.LoadContent(level);
 			// The bullet is created dead and stays inactive until the caller sets its velocity and

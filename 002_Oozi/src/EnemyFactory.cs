@@ -33,7 +33,7 @@ namespace Oozi
                 id = EnemyFactory.index++,
                 definitionId = id,
                 direction = direction,
-                type = RegionType.ENEMY,
+                type = RegionType.Object,
                 world = position,
                 size = collizion
             });

@@ -1,10 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using IndieEngine;
-using IndieEngine.GraphicsTools;
-using IndieEngine.ExtensionMethods;
 using Oozi.Model;
-using IndieEngine.CommonTools;
 
 namespace Oozi
 {
@@ -24,7 +21,7 @@ namespace Oozi
             this.startAnimation = loadAnimation("Idle");
 
             if (level.WorldNumber == 2)
-                Oozi.Model.Utils.changeCollisionBox(this, new Vector3(20, 20, 0), new Vector3(180, 180, 0));
+                Oozi.Model.Utils.changeCollisionBox(this, new Vector3[] { new Vector3(20, 20, 0), new Vector3(180, 180, 0) });
         }
 
         private bool startParticlePlayed = false;

@@ -12,7 +12,7 @@ namespace Oozi
     /// Fish or lava ball that waits at its start point, jumps out, falls back and, for Fish02 and
     /// Fish03, swims back before jumping again.
     /// </summary>
-    public class EnemyFish01 : Enemy, JumpSequence
+    public class EnemyFish01 : Enemy, JumpSequence, ISequence
     {
         private const int LawaBall_01_ID = 873;
 

@@ -7,7 +7,7 @@ namespace Oozi{
 	/// Fish enemy whose jump, fall, move and wait phases are driven by a SequenceEngine built from
 	/// its script.
 	/// </summary>
-	public class EnemyFish02 : Enemy, JumpSequence, MoveSequence, WaitSequence {
+	public class EnemyFish02 : Enemy, JumpSequence, MoveSequence, WaitSequence, ISequence {
 
         protected AnimationDefinition   idle;
         protected AnimationDefinition   fall;

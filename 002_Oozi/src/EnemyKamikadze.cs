@@ -4,7 +4,6 @@ using IndieEngine;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 using IndieEngine.Components;
-using SprayParticles;
 
 namespace Oozi
 {

@@ -21,7 +21,7 @@ namespace Oozi
             hit = loadAnimation("Hit");
 			hitStomp = loadAnimation("HitStomp");
 			startAnimation = move;
-			deadParticleEffect = null;
+			deathParticle = null;
 			// Stomp plays the "metalSnailDead" particle, and the default death particle is
 			// switched off.
 			onStompParticle = "metalSnailDead";

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Oozi.Model;
 using Microsoft.Xna.Framework;
-using TheGame;
+using IndieEngine;
 
 namespace Oozi
 {
@@ -169,7 +169,7 @@ namespace Oozi
 
         public override void collisionWithRegion(IRegion region, Vector2 response)
         {
-            if (RegionType.INVISIBLE_WALL == region.type || region.type == RegionType.CAVE_ENTERENCE)
+            if (RegionType.EnemyTurn == region.type || region.type == RegionType.RemoveEnemyRegion)
             {
                 if (animation == fall)
                 {

@@ -29,7 +29,7 @@ namespace Oozi
             stomp = loadAnimation("Stomp");
 
             startAnimation = move;
-            f = "W3_RadioactiveEnemy_Hit";
+            hitParticle = "W3_RadioactiveEnemy_Hit";
         }
 
         public override void UpdateForEnemy()

@@ -28,7 +28,7 @@ namespace Oozi
             startAnimation = loadAnimation(startAnimationName);
 
             if (level.WorldNumber == 2)
-                Utils.changeCollisionBox(this, new Vector3(20, 20, 0), new Vector3(180, 180, 0));
+                Utils.changeCollisionBox(this, new Vector3[] { new Vector3(20, 20, 0), new Vector3(180, 180, 0) });
 
         }
         public override void UpdateForEnemy()
@@ -106,7 +106,7 @@ namespace Oozi
 
         public override void collisionWithRegion(IRegion region, Vector2 response)
         {
-            if (RegionType.RESPAWN == region.type)
+            if (RegionType.RemoveEnemyRegion == region.type)
             {
                 // Being marked dead returns it to the spawn region's pool.
                 dead = true;

@@ -39,7 +39,6 @@ namespace Oozi
 
             startAnimation = idle;
 
-            onStompIceParticle = null;
             onStompParticle = null;
 
             deathAnimation = stomp;

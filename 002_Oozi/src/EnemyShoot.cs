@@ -71,7 +71,7 @@ namespace Oozi
             startAnimation = idle;
 
             // Clear the base class effects so this enemy shows no stomp particle.
-            e = null;
+            deathParticle = null;
             onStompParticle = null;
 
             // Null for the types that load no "dead" animation.

@@ -69,7 +69,7 @@ namespace Oozi
 			startAnimation = idle;
 			
 			
-			e = null;
+			deathParticle = null;
 			onStompParticle = null;
 			deathAnimation = stomp;
 			

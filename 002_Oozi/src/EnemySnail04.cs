@@ -3,7 +3,6 @@ namespace Oozi
     using IndieEngine;
     using IndieEngine.Components;
     using Microsoft.Xna.Framework;
-    using TheGame;
 
     /// <summary>
     /// Snail that sits idle until a region triggers it, then charges, falls off edges and dies on a

@@ -4,7 +4,6 @@ namespace Oozi
     using IndieEngine;
     using IndieEngine.Components;
     using Microsoft.Xna.Framework;
-    using TheGame;
 
     /// <summary>
     /// Spider enemy driven by a small state machine. Its type is picked at load: a sequence script

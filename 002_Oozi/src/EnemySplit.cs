@@ -35,7 +35,7 @@ namespace Oozi
             // index them as 0 and 1, so exactly two must exist.
             for (int i = 0; i < 2; i++)
             {
-                EnemySplitSmall smallEnemy = (EnemySplitSmall)level.createEnemy(718 /*EnemySplitSmall*/, Oozi.Model.Direction.Left, Vector3.Zero, new Vector3(20, 45, 0), new Vector3(80, 100, 0));
+                EnemySplitSmall smallEnemy = (EnemySplitSmall)level.createEnemy(718 /*EnemySplitSmall*/, Oozi.Model.Direction.Left, Vector3.Zero, new Vector3[] { new Vector3(20, 45, 0), new Vector3(80, 100, 0) });
                 smallEnemy.LoadContent(level);
                 smallEnemy.reset();
                 smallEnemies.Add(smallEnemy);

@@ -24,9 +24,9 @@ public class EnemyStoneBullet : EnemyStunPunch {
         crash = loadAnimation("idle");
         stunToMove = loadAnimation("idle");
         startAnimation = move;
-        e = null;
+        deathParticle = null;
         onStompParticle = null;
-        e = "rockUpRemove";
+        deathParticle = "rockUpRemove";
         flyParticle = "rockUpFly";
         hitParticle = "rockMonsterHit";
         punchParticle = null;

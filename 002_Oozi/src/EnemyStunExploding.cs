@@ -46,8 +46,8 @@ namespace Oozi
                 level.player.makeDamage(this);
             }
 
-            TheGame.Get.ParticleManager.TriggerParticle("explodingEnemyExplode", world + collisionBox.center, false, null);
-            TheGame.Get.ParticleManager.TriggerParticle("stompDistortion", world + collisionBox.center, false, null);
+            TheGame.Get.ParticleManager.TriggerParticle("explodingEnemyExplode", world + collisionBox.center);
+            TheGame.Get.ParticleManager.TriggerParticle("stompDistortion", world + collisionBox.center);
 
             level.playSound("Bomb_Remove", world + collisionBox.center);
         }
@@ -74,7 +74,7 @@ namespace Oozi
 
             if (oldAnim == move && animation == moveToStun)
             {
-                TheGame.Get.ParticleManager.TriggerParticle("enemyHit", world + collisionBox.center, false, null);
+                TheGame.Get.ParticleManager.TriggerParticle("enemyHit", world + collisionBox.center);
             }
         }
 

@@ -2,7 +2,6 @@ using Oozi.Model;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using IndieEngine;
-using TheQuestForGold;
 
 
 namespace Oozi
@@ -77,10 +76,6 @@ namespace Oozi
 
             startAnimation = move;
 
-            // With the handler cleared, touching the player does nothing by default; contact
-            // damage is applied only while moving, in UpdateForEnemy.
-            playerCollisionHandler = null;
-
             onStompParticle = null;
 
             flyParticle = "rockMonsterFly";
@@ -119,7 +114,7 @@ namespace Oozi
                     onHitBounce(level, stun, null);
 
                 if (hitParticle != null)
-                    TheGame.Get.ParticleManager.TriggerParticle(hitParticle, world + collisionBox.center, false, null);
+                    TheGame.Get.ParticleManager.TriggerParticle(hitParticle, world + collisionBox.center);
 
                 timeStunned = 0.0f;
                 punchInitialized = false;
@@ -201,7 +196,7 @@ namespace Oozi
                 flightTime = 0.0f;
 
                 if (punchParticle != null)
-                    TheGame.Get.ParticleManager.TriggerParticle(punchParticle, world + collisionBox.center, false, null);
+                    TheGame.Get.ParticleManager.TriggerParticle(punchParticle, world + collisionBox.center);
 
                 // A 25-unit nudge in the flight direction and 4 up moves the enemy off the player
                 // and the ground before the first flight step, so it does not collide at once.
@@ -222,7 +217,7 @@ namespace Oozi
             world += new Vector3(FLIGHT_SPEED * timeUnit * getDirectionFactor(), 0.0f, 0.0f);
 
             if (flyParticle != null)
-                TheGame.Get.ParticleManager.TriggerParticle(flyParticle, world + collisionBox.center, false, null);
+                TheGame.Get.ParticleManager.TriggerParticle(flyParticle, world + collisionBox.center);
 
             obslugaKolizji();
 
@@ -282,7 +277,7 @@ namespace Oozi
                         enemy.UpdateAlways = true;
                     }
                     if (crashParticle != null)
-                        TheGame.Get.ParticleManager.TriggerParticle(crashParticle, world + collisionBox.center, false, null);
+                        TheGame.Get.ParticleManager.TriggerParticle(crashParticle, world + collisionBox.center);
                 }
 
             foreach (Machine machine in level.machineLayer.objectsToDisplay.Keys)
@@ -292,7 +287,7 @@ namespace Oozi
                     {
                         anyCollisions = true;
                         if (crashParticle != null)
-                            TheGame.Get.ParticleManager.TriggerParticle(crashParticle, world + collisionBox.center, false, null);
+                            TheGame.Get.ParticleManager.TriggerParticle(crashParticle, world + collisionBox.center);
                     }
                 }
 

@@ -49,7 +49,7 @@ namespace Oozi
             crash = loadAnimation("crash");
 
             startAnimation = move;
-            e = null;
+            deathParticle = null;
             onStompParticle = null;
             punchParticle = "iceMonsterPunch";
             flyParticle = "iceMonsterFly";

@@ -1,8 +1,5 @@
-using IndieEngine.CommonTools;
 using Microsoft.Xna.Framework;
 using IndieEngine;
-using IndieEngine.GraphicsTools;
-using IndieEngine.ExtensionMethods;
 using Oozi.Model;
 
 namespace Oozi

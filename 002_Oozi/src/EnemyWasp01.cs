@@ -20,7 +20,7 @@ namespace Oozi
 			hit = loadAnimation("Hit");
 			stomp = loadAnimation("Stomp");
 			startAnimation = fly;
-			e = "waspRemove";
+			deathParticle = "waspRemove";
             flyParticle = "waspFly";
 			flySound = "Wasp_Fly";
 			

@@ -1,5 +1,4 @@
 using IndieEngine;
-using IndieEngine.GraphicsInterface;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;

@@ -17,6 +17,9 @@ namespace Oozi
     /// </summary>
     public class GameScreenElement : GameScreenAbstract
     {
+        // Clip indices for a [Show, Idle, Hide] element.
+        public const int ANIM_IDLE = 1, ANIM_HIDE = 2;
+
         /// <summary>
         /// Currently played animation
         /// </summary>
@@ -69,7 +72,7 @@ namespace Oozi
         /// Element contructor
         /// </summary>
         /// <param name="filePaths">Animation files</param>
-        public GameScreenElement(String[] filePaths)
+        public GameScreenElement(params String[] filePaths)
             : base(TheGame.Get, filePaths[0])
         {
             Initialize();

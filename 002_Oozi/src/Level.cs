@@ -2695,7 +2695,7 @@ namespace Oozi
             myObj.definitionId = (int) Objectz.BIG_STAR_BLUE + (levelName.Equals("Ep03_BonusCh_02") ? 3 : levelName.Equals("Ep04_BONUS_05") ? 1 : CommonTools.Random.Next() % 4); 
             // The shared enemy index is used so that generated stars get unique ids.
             myObj.id = EnemyFactory.index++;
-            myObj.type = RegionType.Secret;
+            myObj.type = RegionType.Object;
             myObj.size = new Vector3[] {Vector3.Zero, new Vector3(100, 100, 0)};
             Star s = new Star(myObj);
             s.LoadContent(TheGame.Get.level);

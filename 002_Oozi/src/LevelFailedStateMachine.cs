@@ -1,4 +1,3 @@
-using Common;
 using Microsoft.Xna.Framework;
 using System;
 using System.Linq;
@@ -235,13 +234,13 @@ namespace Oozi
 					{
 						option1 = D2OoziChoiceMenuComponent.CreateButtonBackground();
 
-						AddOption(option1, 46, "restart");
+						AddOption(option1, 46, "restart", "");
 
 						options.Last().Parent.Position += new Vector2(0,0);
 
 						option2 = D2OoziChoiceMenuComponent.CreateButtonBackground();
 
-						AddOption(option2, 21, "quit");
+						AddOption(option2, 21, "quit", "");
 
 						options.Last().Parent.Position += new Vector2(0,0);
 						optionsGroup.Position = new Vector2(0,95);

@@ -23,6 +23,7 @@ namespace Oozi
         protected TheGame Game;
 
         protected Level d;
+        protected Level level { get { return d; } set { d = value; } }
 
         protected short scale = 10;
 

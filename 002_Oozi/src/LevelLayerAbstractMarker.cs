@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Oozi.Model;
-using IndieEngine.Base;
 
 namespace Oozi
 {

@@ -1,32 +1,16 @@
 using System;
 using Oozi.Model;
 using Microsoft.Xna.Framework;
-using IndieEngine.Structs;
-using IndieEngine.Particle;
-using TheGame.GUI;
-using TheGame;
 using Microsoft.Xna.Framework.Graphics;
-using IndieEngine.Interface;
 using IndieEngine;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Audio;
-using IndieEngine.Manage;
-using IndieEngine.Sound;
 using ProjectMercury.Renderers;
 using ProjectMercury;
 using System.Xml.Serialization;
 using System.Xml.Schema;
-using IndieEngine.Components.D3;
-using IndieEngine.Graph;
 using IndieEngine.Components.D2;
-using IndieEngine.Console;
-using IndieEngine.Manage.Debug;
-using IndieEngine.Particle.Emitters;
-using Model = Oozi.Model.Core;
-using IndieEngine.Language;
-using TheGame.Particles;
-using TheGame.Graph;
 
 namespace Oozi
 {

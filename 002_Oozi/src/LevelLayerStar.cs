@@ -206,7 +206,7 @@ namespace Oozi{
         {
             // The star box is moved by the offset from the player to the star, so both boxes are
             // compared in the player's frame.
-            return (level.player.collisionBox.boundingBox.Intersects(obj.collisionBox.boundingBox.moveBoundingBox(obj.world - level.player.world)));
+            return (level.player.collisionBox.boundingBox.Intersects(Utils.moveBoundingBox(obj.collisionBox.boundingBox, obj.world - level.player.world)));
         }
 
 		public string getStatistic() {

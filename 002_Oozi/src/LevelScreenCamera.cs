@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using IndieEngine;
-using IndieEngine.GamepadInterface;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Oozi.Model;
@@ -167,7 +166,7 @@ namespace Oozi
                             LevelLayerTile layerTile = Level.Get.layers[i] as LevelLayerTile;
                             foreach (Oozi.Model.Tile item in layerTile.Layer.items)
                             {
-                                Oozi.Model.Tile it = item as Oozi.Model.Tile;
+                                Oozi.Model.Tile it = item;
                                 if (it.definition.id == ( 
                                     level.WorldNumber == 1 ? 4 : level.WorldNumber == 2 ? 132 : level.WorldNumber == 3 ? 291 : 524))
                                 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using IndieEngine.Render.Animations;
 using Oozi.Model;
-using IndieEngine.Render;
 
 namespace Oozi
 {

@@ -2,19 +2,9 @@ using System;
 using Microsoft.Xna.Framework;
 using Oozi.Model;
 using Microsoft.Xna.Framework.Graphics;
-using IndieEngine.Manage;
-using TheGame;
-using IndieEngine.Graph;
 using IndieEngine.Components.D2;
-using IndieEngine.Structs;
 using Microsoft.Xna.Framework.Input;
 using IndieEngine;
-using IndieEngine.Interface;
-using IndieEngine.Sound;
-using IndieEngine.Profile;
-using IndieEngine.Controllers;
-using TheGame.GUI;
-using IndieEngine.Particle.Emitters;
 using ProjectMercury;
 using System.Globalization;
 
@@ -68,7 +58,7 @@ namespace Oozi
             newGameObject.id = -(10000 + ownerGameObject.id);
             newGameObject.definitionId = definitionID;
             newGameObject.world = (ownerGameObject.world + new Vector3(64, 18, 0));
-            newGameObject.type = RegionType.MACHINE_ITEM;
+            newGameObject.type = RegionType.Object;
 
             MachineBomb bomb = new MachineBomb(newGameObject);
             bomb.LoadContent(level);

@@ -1,5 +1,4 @@
 using IndieEngine;
-using IndieEngine.Base;
 using Microsoft.Xna.Framework;
 using Oozi.Model;
 namespace Oozi
@@ -20,7 +19,7 @@ namespace Oozi
 		{
 			base.LoadContentForMachine();
 			collision = new Model.Region();
-			collision.type = RegionType.PLATFORM;
+			collision.type = RegionType.Collision;
 			collision.shape = RegionShape.Box;
 			collision.collisionBox = collisionBox;
 			// reset runs before initialWorld is saved and again after, so the stored start matches

@@ -1,7 +1,6 @@
 using System;
 using Oozi.Model;
 using Microsoft.Xna.Framework;
-using IndieEngine.Graph;
 
 namespace Oozi
 {

@@ -86,7 +86,7 @@ namespace Oozi
 
             // The collision region is built but never registered here.
             collision = new Region();
-            collision.type = RegionType.COLLISION;
+            collision.type = RegionType.Collision;
             collision.shape = RegionShape.Box;
             collision.collisionBox = collisionBox;
 

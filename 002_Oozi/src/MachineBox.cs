@@ -34,7 +34,7 @@ namespace Oozi
 			this.vertexs = this.animation.GetVerticesForFrame(0);
 			this.texture = this.animation.texture;
 			this.collision = new Region();
-			this.collision.type = RegionType.GROUND;
+			this.collision.type = RegionType.Collision;
 			this.collision.shape = RegionShape.Box;
 			this.collision.collisionBox = this.collisionBox;
 			this.FORCE_GRAVITY = 400f;

@@ -38,7 +38,7 @@ namespace Oozi
             base.LoadContentForMachine();
 
             collision = new Region();
-            collision.type = RegionType.ENEMY;
+            collision.type = RegionType.Collision;
             collision.shape = RegionShape.Box;
             collision.collisionBox = collisionBox;
             FORCE_GRAVITY = 400f;
@@ -69,7 +69,7 @@ namespace Oozi
             bulletModelGameobject.id = -(10000 + ownerGameObject.id);
             bulletModelGameobject.definitionId = definitionID;
             bulletModelGameobject.world = ownerGameObject.world + new Vector3(64, 18, 0f);
-            bulletModelGameobject.type = RegionType.MACHINE;
+            bulletModelGameobject.type = RegionType.Object;
             MachineBullet bullet = new MachineBullet(bulletModelGameobject);
             bullet.LoadContent(level);
             // A bullet starts dead and stays idle until the owner sets a stage and clears dead.

@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using Oozi.Model;
+using IndieEngine;
 
 namespace Oozi
 {
@@ -56,7 +57,7 @@ namespace Oozi
 				level.actionButtonMarker.markerActive = true;
 				// The marker offset puts the action prompt above and left of the button's center.
 				level.actionButtonMarker.show(WorldCenter + new Vector3(-49, -135, 0));
-                if (IndieEngine.InputModule.Get.MainController.getBool(Commands.MENU_OPEN_DOOR, true))
+                if (IndieEngine.InputModule.Get.MainController.getBool(TheGame.ActionSpecial, true))
 				{
 					level.player.DisableMovement = true;
                     level.player.velocity = Vector2.Zero;

@@ -31,7 +31,7 @@ namespace Oozi
             animation = idle;
 
             collision = new Region();
-            collision.type = RegionType.COLLISION;
+            collision.type = RegionType.Collision;
             collision.shape = RegionShape.Box;
             collision.world = world;
             collision.collisionType = CollisionType.Solid;

@@ -84,8 +84,8 @@ namespace Oozi
                 Level.Get.levelScreenCamera.shaking = 0.7f;
                 InputModule.Get.MainController.SetVibration(0.85f);
 
-                TheGame.Get.ParticleManager.TriggerParticle("stompDistortion", world + new Vector3(60, 200, 0.0f), false, null);
-                TheGame.Get.ParticleManager.TriggerParticle("stompDistortion", world + new Vector3(180, 200, 0.0f), false, null);
+                TheGame.Get.ParticleManager.TriggerParticle("stompDistortion", world + new Vector3(60, 200, 0.0f));
+                TheGame.Get.ParticleManager.TriggerParticle("stompDistortion", world + new Vector3(180, 200, 0.0f));
 
                 foreach (MachineGround gr in grounds)
                     gr.execute(null, null);
@@ -176,7 +176,7 @@ namespace Oozi
                 bubbleGo.id = -(10000 + ownerGameObject.id);
                 bubbleGo.definitionId = definitionID;
                 bubbleGo.world = ownerGameObject.world + new Vector3(134, -20, 0);
-                bubbleGo.type = RegionType.machine;
+                bubbleGo.type = RegionType.Object;
 
                 MachineSpeechBubble machine = new MachineSpeechBubble(bubbleGo);
                 machine.LoadContent(level);

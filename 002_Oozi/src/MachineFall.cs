@@ -59,7 +59,7 @@ namespace Oozi
                 fallingGameObject.id = -(10000 + gameObject.id);
                 fallingGameObject.definitionId = 1134;
                 fallingGameObject.world = gameObject.world + new Vector3(64, 18, 0f);
-                fallingGameObject.type = RegionType.MACHINE;
+                fallingGameObject.type = RegionType.Object;
                 fallingItem = new MachineBullet(fallingGameObject);
                 fallingItem.LoadContent(level);
                 fallingItem.dead = true;

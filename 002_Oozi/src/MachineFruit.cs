@@ -66,7 +66,7 @@ namespace Oozi
             newFruitGameObject.id = -(10000 + ownerGameObject.id);
             newFruitGameObject.definitionId = definitionID;
             newFruitGameObject.world = ownerGameObject.world + new Vector3(64f, 18f, 0f);
-            newFruitGameObject.type = RegionType.Enemy;
+            newFruitGameObject.type = RegionType.Object;
             MachineFruit fruit = new MachineFruit(newFruitGameObject);
             fruit.LoadContent(level);
             fruit.dead = true;

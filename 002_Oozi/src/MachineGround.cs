@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Oozi.Model;
+using IndieEngine;
 
 namespace Oozi
 {
@@ -25,7 +26,7 @@ namespace Oozi
             if (name.StartsWith("W2_BombWall") || name.StartsWith("W4_FruitGround"))
             {
                 collision = new Region();
-                collision.type = RegionType.GROUND;
+                collision.type = RegionType.Collision;
                 collision.shape = RegionShape.Box;
                 collision.world = world;
                 collision.collisionType = CollisionType.Solid;

@@ -36,7 +36,7 @@ namespace Oozi
             animation = loadAnimation("IDle");
 
             collision = new Region();
-            collision.type = RegionType.GROUND;
+            collision.type = RegionType.Collision;
             collision.shape = RegionShape.Box;
             collision.collisionBox = this.collisionBox;
             // reset runs before and after the script values are read; only the second run follows

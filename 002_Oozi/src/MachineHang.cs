@@ -1,7 +1,6 @@
 using System;
 using Oozi.Model;
 using Microsoft.Xna.Framework;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using IndieEngine;

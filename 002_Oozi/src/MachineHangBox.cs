@@ -36,7 +36,7 @@ namespace Oozi
                     new Microsoft.Xna.Framework.Vector3(32f, 100f, 0f),
                     new Microsoft.Xna.Framework.Vector3(147f, 215f, 0f)
                 },
-                type = RegionType.MACHINE
+                type = RegionType.Object
             };
 
             box = new MachineBox(gameObject);

@@ -37,7 +37,7 @@ namespace Oozi
 		{
 			base.LoadContentForMachine();
 			collision = new Region();
-			collision.type = RegionType.OBSTACLE;
+			collision.type = RegionType.Collision;
 			collision.shape = RegionShape.Box;
 			collision.collisionBox = this.collisionBox;
 			reset();

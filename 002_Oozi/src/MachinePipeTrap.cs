@@ -60,7 +60,7 @@ namespace Oozi
 			for (int i = 0; i < enemies.Length; i++)
 			{
 				if (!isCannon)
-					enemies[i] = (Enemy)(level.createEnemy(this.spawnGameObjectId, startDiretion, Microsoft.Xna.Framework.Vector3.Zero, Microsoft.Xna.Framework.Vector3.Zero, new Microsoft.Xna.Framework.Vector3(50f, 50f, 0.0f)));
+					enemies[i] = (Enemy)(level.createEnemy(this.spawnGameObjectId, startDiretion, Microsoft.Xna.Framework.Vector3.Zero, new Microsoft.Xna.Framework.Vector3[] { Microsoft.Xna.Framework.Vector3.Zero, new Microsoft.Xna.Framework.Vector3(50f, 50f, 0.0f) }));
 				else
 				{
 					enemies[i] = (EnemyBullet)EnemyBullet.CreateBullet(level, gameObject, 1211);

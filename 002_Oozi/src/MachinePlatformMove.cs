@@ -16,7 +16,7 @@ public float forceGravity { get; set; }
 	public MachinePlatformMove (ModelGameObject gameObject) : base (gameObject)
 	{
 		if (gameObject.definitionId == 738) {
-			Utils.changeCollisionBox (gameObject, new Vector3 (30, 50, 0), new Vector3 (250, 100, 0));
+			Utils.changeCollisionBox (gameObject, new Vector3[] { new Vector3 (30, 50, 0), new Vector3 (250, 100, 0) });
 		}
 	}
 	private SequenceEngine engine;

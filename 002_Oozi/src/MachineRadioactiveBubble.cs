@@ -157,7 +157,7 @@ namespace Oozi
                 go.id = -(10000 + gameObject.id);
                 go.definitionId = 878;
                 go.world = gameObject.world;
-                go.type = RegionType.Machine;
+                go.type = RegionType.Object;
                 for (int i = 0; i < flyingBubbles.Length; i++)
                 {
                     MachineFlyingBubble bubble = new MachineFlyingBubble(go);

@@ -13,9 +13,9 @@ namespace Oozi
 		{
 			switch(region.type)
 			{
-				case RegionType.SPAWN_PLACE_2:
+				case RegionType.SpawnRegion:
 					return new MachineRegionSpawnRegion(region);
-				case RegionType.GROUND_PLACE:
+				case RegionType.GroundRegion:
 					return new MachineRegionGroundRegion(region);
 			}
 

@@ -17,7 +17,7 @@ namespace Oozi
         public override void LoadContent(ILevel level)
         {
             this.level = (Level)level;
-            type = RegionType.GROUND_UP;
+            type = RegionType.GroundRegion;
             collisionType = CollisionType.TopSolid;
             level.addCollision(this);
         }

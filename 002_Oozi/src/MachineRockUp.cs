@@ -43,7 +43,7 @@ namespace Oozi
             modelGameObject.id = -(10000 + gameObject.id);
             modelGameObject.definitionId = 1159;
             modelGameObject.world = gameObject.world + new Vector3(64, 18, 0);
-            modelGameObject.type = RegionType.StoneThrow;
+            modelGameObject.type = RegionType.Object;
             fallingItem = new EnemyStoneBullet(modelGameObject);
             fallingItem.LoadContent(level);
             // The stone is registered with the enemy layer at load but held dead until a stomp

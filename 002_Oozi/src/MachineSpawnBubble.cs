@@ -38,7 +38,7 @@ namespace Oozi
 				newBubbleGameObject.id =  -(20000 + level.dynamicObjectCount++);
 				newBubbleGameObject.definitionId = 882;
 				newBubbleGameObject.world = gameObject.world + new Vector3(64, 18, 0);
-				newBubbleGameObject.type = RegionType.Enemy;
+				newBubbleGameObject.type = RegionType.Object;
 				
 				MachineFlyingBubble newBubble = new MachineFlyingBubble(newBubbleGameObject);
 				newBubble.LoadContent(level);

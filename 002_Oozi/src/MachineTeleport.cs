@@ -1,7 +1,6 @@
 using Oozi.Model;
 using IndieEngine;
 using Microsoft.Xna.Framework;
-using IndieEngine.GraphicsTools;
 using System.Globalization;
 
 namespace Oozi

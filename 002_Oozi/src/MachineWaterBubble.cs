@@ -2,9 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using IndieEngine;
 using Oozi.Model;
-using IndieEngine.Render;
-using Oozi.Particles;
-using Oozi.Configuration;
 using ProjectMercury.Renderers;
 using ProjectMercury;
 
@@ -78,7 +75,7 @@ namespace Oozi
             {
                 animation = hide;
             }
-            else if (animation == hide && animationTime > Configuration.Configuration.MACHINE_WATER_BUBBLE_RESPAWN_TIME)
+            else if (animation == hide && animationTime > Configuration.MACHINE_WATER_BUBBLE_RESPAWN_TIME)
             {
                 TheGame.Get.ParticleManager.TriggerParticle("waterBubbleShow",world+collisionBox.center);
                 animation = hideToIdle;

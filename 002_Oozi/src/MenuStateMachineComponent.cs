@@ -167,7 +167,7 @@ namespace Oozi
                 public ArcadeChoiceState(StateMachineComponent machine)
                     : base(machine)
                 {
-                    uiComponent = new LevelChoiceState.UILevelChoiceComponent(machine.Owner, false);
+                    uiComponent = new LevelChoiceState.UILevelChoiceComponent(machine.Owner, false, false);
                 }
 
                 public override void OnEnter(State previousState)

@@ -319,7 +319,7 @@ namespace Oozi
         {
             get
             {
-                return !DisableMovement && !DisableInput && InputModule.Get.MainController.getBool(Control.JUMP, false);
+                return !DisableMovement && !DisableInput && InputModule.Get.MainController.getBool(TheGame.ActionJump, false);
             }
         }
         public bool InputMoveUp
@@ -1265,8 +1265,8 @@ namespace Oozi
 
             if (carriedItem != null) carriedItem.Update(gameTime, timeUnit);
 
-            if ((InputModule.Get.MainController.getFloat(VirtualThumbsticks.LEFTX) != 0.0f) ||
-                    (InputModule.Get.MainController.getFloat(VirtualThumbsticks.LEFTY) != 0.0f))
+            if ((InputModule.Get.MainController.getFloat(TheGame.ActionMovementX) != 0.0f) ||
+                    (InputModule.Get.MainController.getFloat(TheGame.ActionMovementY) != 0.0f))
             {
                 InputModule.Get.MouseControl.ResetOffsets();
             }

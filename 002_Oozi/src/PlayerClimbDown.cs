@@ -1,6 +1,6 @@
 using IndieEngine.Components;
 using Microsoft.Xna.Framework;
-using Oozi.Factories;
+using Oozi.Model;
 
 namespace Oozi
 {

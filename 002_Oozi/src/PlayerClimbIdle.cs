@@ -2,7 +2,6 @@ using System;
 using IndieEngine;
 using Microsoft.Xna.Framework;
 using Oozi;
-using TheGame;
 using Oozi.Model;
 
 namespace Oozi

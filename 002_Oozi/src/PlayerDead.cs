@@ -1,5 +1,4 @@
 using System;
-using TheGame;
 using Oozi.Model;
 using IndieEngine;
 using IndieEngine.Components;
@@ -96,13 +95,13 @@ namespace Oozi
 				stateAnimation = drown;
 				dontRepeat = true;
 				if (player.level.WorldNumber == 2) {
-					TheGame.TheGame.Get.ParticleManager.TriggerPlayerParticle ("playerLavaDead", Vector2.Zero);
-					TheGame.TheGame.Get.ParticleManager.TriggerPlayerParticle ("lavaIn", new Vector2 (0, 50));
+					TheGame.Get.ParticleManager.TriggerPlayerParticle ("playerLavaDead", Vector2.Zero);
+					TheGame.Get.ParticleManager.TriggerPlayerParticle ("lavaIn", new Vector2 (0, 50));
 				}
 				if (player.level.WorldNumber == 3) {
-					TheGame.TheGame.Get.ParticleManager.TriggerPlayerParticle ("playerAcidDead", Vector2.Zero);
-					TheGame.TheGame.Get.ParticleManager.TriggerPlayerParticle ("acidIn", new Vector2 (0, 50));
-					TheGame.TheGame.Get.level.playSound ("W3_Acid_In", player.WorldCenter);
+					TheGame.Get.ParticleManager.TriggerPlayerParticle ("playerAcidDead", Vector2.Zero);
+					TheGame.Get.ParticleManager.TriggerPlayerParticle ("acidIn", new Vector2 (0, 50));
+					TheGame.Get.level.playSound ("W3_Acid_In", player.WorldCenter);
 				}
 			} else if (Shocked) {
 				// For a shock from any other previous state the animation is left unchanged.
@@ -119,7 +118,7 @@ namespace Oozi
 					animation = fallToDeadElectro;
 				}
 				dontRepeat = true;
-				TheGame.TheGame.Get.ParticleManager.TriggerPlayerParticle ("playerElectroDead", new Vector2 (0, 50));
+				TheGame.Get.ParticleManager.TriggerPlayerParticle ("playerElectroDead", new Vector2 (0, 50));
 			} else {
 				animation = fall;
 				stateAnimation = dead;
@@ -127,7 +126,7 @@ namespace Oozi
 			Level.Get.playerDied();
 			player.level.playSound("Player_Dead1",player.world);
 			player.die = true;
-			if (TheGame.TheGame.Get.ReportingEnabled && Level.Get.isStoryLevel()){
+			if (TheGame.Get.ReportingEnabled && Level.Get.isStoryLevel()){
 				// The report names the death animation; for all but the generic pose it also gives
 				// the player's position.
 				string state = "";
@@ -159,13 +158,13 @@ namespace Oozi
 				if (particleTime < 0) {
 					particleTime = 0.1f;
 					Vector3 offset = AnimationUtil.findTextureWorld(player.verticesList,new Vector2(0.23f,0.0f),new Vector2(0.36f,0.25f));
-					TheGame.TheGame.Get.ParticleManager.TriggerParticle ("playerLavaSmoke",Vector3.Transform (offset, player.getWorldTranslation()) + new Vector3(0, 0, 0));
+					TheGame.Get.ParticleManager.TriggerParticle ("playerLavaSmoke",Vector3.Transform (offset, player.getWorldTranslation()) + new Vector3(0, 0, 0));
 				}
 			}
 			// The removal effect plays once, 1.3 s into the animation; drowning and shock deaths
 			// have their own effects.
 			if (animationTime > 1.3f && !particlePlayed && !Drown && !Shocked) {
-				TheGame.TheGame.Get.ParticleManager.TriggerPlayerParticle ("playerRemove", Vector2.Zero);
+				TheGame.Get.ParticleManager.TriggerPlayerParticle ("playerRemove", Vector2.Zero);
 				particlePlayed = true;
 			}
 

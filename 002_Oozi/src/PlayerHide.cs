@@ -4,7 +4,6 @@ using IndieEngine;
 using IndieEngine.Components;
 using Oozi.Model;
 using Microsoft.Xna.Framework.Input;
-using SprayParticles;
 
 namespace Oozi
 {

@@ -1,6 +1,5 @@
 using IndieEngine;
 using Oozi.Model;
-using TheGame;
 using IndieEngine.Components;
 using Microsoft.Xna.Framework;
 

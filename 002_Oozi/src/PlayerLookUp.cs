@@ -1,6 +1,5 @@
 using Oozi.Model;
 using IndieEngine;
-using Oozi.Olympix.GameEntity.Minifig.Player;
 
 namespace Oozi
 {

@@ -1,7 +1,6 @@
 using IndieEngine;
 using Oozi.Model;
 using Microsoft.Xna.Framework;
-using Oozi.Olympix.GameEntity.Minifig.Player;
 
 namespace Oozi
 {

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 using IndieEngine;
-using IndieEngine.Audio;
 using Oozi.Model;
 
 namespace Oozi

@@ -2,7 +2,6 @@ using IndieEngine;
 using Microsoft.Xna.Framework.Input;
 using Oozi.Model;
 using Microsoft.Xna.Framework;
-using Oozi.Olympix.GameEntity.Minifig.Player;
 
 namespace Oozi
 {
@@ -159,11 +158,11 @@ namespace Oozi
 
             if (!throwInitialized)
             {
-                // Aiming continues while SELECT_ITEM is held and movement is allowed. Letting go
+                // Aiming continues while ActionSpecial is held and movement is allowed. Letting go
                 // starts the release.
-                if (InputModule.Get.MainController.getBool(InputKey.SELECT_ITEM) && !player.DisableMovement)
+                if (InputModule.Get.MainController.getBool(TheGame.ActionSpecial) && !player.DisableMovement)
                 {
-                    InputModule.Get.MainController.getVector2(InputKey.DIRECTION);
+                    InputModule.Get.MainController.getVector2(TheGame.ActionMovement);
                     {
                         if (player.RawInputMoveDown)
                         {

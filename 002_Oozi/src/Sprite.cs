@@ -1,7 +1,6 @@
 #region
 
 using System.Collections.Generic;
-using IndieEngine.Components.D2.D2DrawableComponents;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

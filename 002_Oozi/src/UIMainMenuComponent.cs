@@ -4,13 +4,11 @@ using IndieEngine.Components.D2;
 using Oozi;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using IndieEngine.Render.Animations;
 using Microsoft.Xna.Framework.Input;
 using IndieEngine;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Oozi.Model;
-using IndieEngine.Render;
 
 
 namespace Oozi
@@ -129,7 +127,7 @@ namespace Oozi
                 || action.Equals("sysatec")
                 || action.Equals("challengeInfo"))
             {
-                owner.ProcessAction(action);
+                Owner.ProcessAction(action);
             }
             else
             {

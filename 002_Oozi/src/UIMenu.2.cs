@@ -2,15 +2,10 @@ using System;
 using System.Linq;
 using IndieEngine;
 using Microsoft.Xna.Framework;
-using IndieEngine.Messages;
 using IndieEngine.Components.D2;
 using Microsoft.Xna.Framework.Graphics;
 using IndieEngine.Components;
-using IndieEngine.Physics.Forces.Point;
-using IndieEngine.Shaders;
-using IndieEngine.Physics.Constraints.Fixed;
 using ProjectMercury.Emitters;
-using IndieEngine.Shaders.SequenceGames;
 
 namespace Oozi
 {

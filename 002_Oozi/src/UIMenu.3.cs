@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using IndieEngine.ResourceManager;
 using IndieEngine.Components.D2;
 using Oozi.Model;
 

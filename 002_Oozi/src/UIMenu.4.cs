@@ -399,9 +399,9 @@ namespace Oozi
                         OptionHeight = 40f;
                         Root.Position += new Vector2(0, 56);
 
-                        AddOption(CreateSmallButtonBackground(), 32 /*NO*/, "no");
+                        AddOption(CreateSmallButtonBackground(), 32 /*NO*/, "no", "");
                         options.Last().Parent.Position += new Vector2(-180f, 20f);
-                        AddOption(CreateSmallButtonBackground(), 31 /*YES*/, "yes");
+                        AddOption(CreateSmallButtonBackground(), 31 /*YES*/, "yes", "");
                         options.Last().Parent.Position += new Vector2(180f, -20);
 
                         traversionAxis = TraversionAxis.Horizontal;
@@ -451,9 +451,9 @@ namespace Oozi
                         OptionHeight = 40f;
                         Root.Position += new Vector2(0, 56);
 
-                        AddOption(CreateSmallButtonBackground(), 32 /*NO*/, "no");
+                        AddOption(CreateSmallButtonBackground(), 32 /*NO*/, "no", "");
                         options.Last().Parent.Position += new Vector2(-180f, 20f);
-                        AddOption(CreateSmallButtonBackground(), 31 /*YES*/, "yes");
+                        AddOption(CreateSmallButtonBackground(), 31 /*YES*/, "yes", "");
                         options.Last().Parent.Position += new Vector2(180f, -20);
 
                         traversionAxis = TraversionAxis.Horizontal;
@@ -487,7 +487,7 @@ namespace Oozi
                         PlayingMovie.AlignToCenter();
                         PlayingMovie.IsHidden = true;
 
-                        AddOption(CreateSmallButtonBackground(), 31 /*YES*/, "yes");
+                        AddOption(CreateSmallButtonBackground(), 31 /*YES*/, "yes", "");
                         Vector2 mov = new Vector2(-296, 14);
                         options.Last().Parent.Position += mov + new Vector2(-80, 244);
                         D2Image img0 = new D2Image(options.Last().Parent, UIMenu.Get.buttonVoteYes);
@@ -496,7 +496,7 @@ namespace Oozi
                         options.Last().Scale = 1.6f;
                         options.Last().AlphaModifier = 0;
 
-                        AddOption(CreateSmallButtonBackground(), 32 /*NO*/, "no");
+                        AddOption(CreateSmallButtonBackground(), 32 /*NO*/, "no", "");
                         options.Last().Parent.Position += mov + new Vector2(+190, 196);
                         D2Image img = new D2Image(options.Last().Parent, UIMenu.Get.buttonVoteNo);
                         img.AlignToCenter();

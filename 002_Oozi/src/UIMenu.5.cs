@@ -7,12 +7,9 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using IndieEngine.Components.D2;
 using Microsoft.Xna.Framework;
-using IndieEngine.Camera;
 using System.IO;
 using Microsoft.Xna.Framework.Graphics;
-using System.IO.IsolatedStorage;
 using System.Xml.Serialization;
-using IndieEngine.CommonTools;
 namespace Oozi
 {
     public partial class UIMenu : GameObject

@@ -4,7 +4,6 @@ using IndieEngine;
 using IndieEngine.Components;
 using IndieEngine.Components.D2;
 using Microsoft.Xna.Framework;
-using OoziEngine;
 using System;
 
 namespace Oozi

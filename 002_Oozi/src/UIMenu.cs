@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using IndieEngine;
 using IndieEngine.Components;
 using IndieEngine.Components.D2;
-using IndieEngine.Render;
 using Oozi.Model;
 
 namespace Oozi

@@ -4,8 +4,9 @@ using System.Collections.Generic;
 namespace IndieEngine.Components
 {
     /// <summary>
-    /// Holds one instance per state type; the first state added is the current one, and its
-    /// OnEnter(null) runs on the first Update unless a Shift came first. Shift is synchronous.
+    /// Holds one instance per state type; the first state added is the current one. Until the
+    /// first Update a Shift only picks the current state (the last one wins), and that state's
+    /// OnEnter(null) runs on the first Update; from then on Shift is synchronous.
     /// </summary>
     public class StateMachineComponent : Component
     {
@@ -119,7 +120,11 @@ namespace IndieEngine.Components
                 return;
             }
             State previous = CurrentState;
-            entered = true;
+            if (!entered)
+            {
+                CurrentState = next;
+                return;
+            }
             if (previous != null)
             {
                 previous.OnLeave(next);
