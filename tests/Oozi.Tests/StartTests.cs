@@ -1,0 +1,22 @@
+using Xunit;
+
+namespace Oozi.Tests
+{
+    [Collection("game")]
+    public class StartTests
+    {
+        readonly GameFixture fixture;
+
+        public StartTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void WithoutTheLaunchersNumberTheGameAsksToExitOnItsFirstFrame()
+        {
+            Assert.True(fixture.ExitRequested);
+            Assert.NotNull(UIMenu.Get);
+        }
+    }
+}
