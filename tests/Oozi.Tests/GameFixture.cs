@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Oozi.Tests
@@ -21,6 +23,10 @@ namespace Oozi.Tests
         // Runs the work other threads (the level loader) queue for the graphics thread, as the
         // platform's run loop does each frame.
         static readonly MethodInfo runQueued = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+        // The list of pressed keys that the SDL platform fills from key events and
+        // Keyboard.GetState reads; tests press keys there, below the engine's input poll.
+        static readonly FieldInfo pressedKeys = typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic);
 
         readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         TimeSpan total;
@@ -60,6 +66,27 @@ namespace Oozi.Tests
             {
                 ExceptionDispatchInfo.Capture(error).Throw();
             }
+        }
+
+        /// <summary>
+        /// Holds exactly these keys down from the next input poll on (none: all released).
+        /// </summary>
+        public void Hold(params Keys[] keys)
+        {
+            List<Keys> pressed = (List<Keys>)pressedKeys.GetValue(null);
+            pressed.Clear();
+            pressed.AddRange(keys);
+        }
+
+        /// <summary>
+        /// Presses and releases a key over two frames.
+        /// </summary>
+        public void Tap(Keys key)
+        {
+            Hold(key);
+            Frame();
+            Hold();
+            Frame();
         }
 
         /// <summary>

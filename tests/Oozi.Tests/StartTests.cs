@@ -18,5 +18,14 @@ namespace Oozi.Tests
             Assert.True(fixture.ExitRequested);
             Assert.NotNull(UIMenu.Get);
         }
+
+        [Fact]
+        public void TheMenuReachesTheMainMenuFromTheSplashScreen()
+        {
+            fixture.Run(() =>
+            {
+                fixture.FramesUntil(() => UIMenu.Get.StateMachine.CurrentState.GetType().Name == "MainMenuState", 20);
+            });
+        }
     }
 }
