@@ -1,3 +1,5 @@
+// The store calls in here (buy, tellAFriend, IsFullGameUnlocked) are a stand-in for the console
+// marketplace, which this PC build has no access to: the game answers unpaid and nothing unlocks it.
 using Microsoft.Xna.Framework;
 
 namespace IndieEngine
