@@ -3,8 +3,8 @@ using Oozi.Model;
 namespace Oozi
 {
     /// <summary>
-    /// Airborne falling state: steers in the air until the player lands, catches a ladder, turns,
-    /// stomps, bounces, double jumps or (with the glove) clings to a wall.
+    /// Airborne falling state: steers in the air until the player dies (out of health), lands,
+    /// catches a ladder, turns, stomps, bounces, double jumps or (with the glove) clings to a wall.
     /// </summary>
     public class PlayerFall : PlayerBasicStates
     {
@@ -37,7 +37,11 @@ namespace Oozi
                 animation = takeFall;
             }
 
-            if (isHit())
+            if (isDie())
+            {
+                player.deadState.execute(state);
+            }
+            else if (isHit())
             {
                 player.hitState.execute(state);
             }
@@ -63,7 +67,9 @@ namespace Oozi
             {
                 player.stompState.execute(state);
             }
-            else if (isBouncing())
+            // The bounce force stays set until landing, so it counts only while it still lifts
+            // the player; past the bounce's top the player falls on.
+            else if (isBouncing() && isJumping())
             {
                 player.bounceState.execute(state);
             }

@@ -38,7 +38,7 @@ namespace IndieEngine
 
         static readonly Dictionary<int, List<int>> actions = new Dictionary<int, List<int>>();
         static readonly int[] leftThumbstickCodes = { 4, 12, 40, 41, 45 };
-        static readonly int[] rightThumbstickCodes = { 5 };
+        static readonly int[] rightThumbstickCodes = { 5, 40, 41, 4, 12 };
         static readonly Buttons[] buttons = { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Start, Buttons.Back, Buttons.LeftShoulder, Buttons.RightShoulder, Buttons.LeftTrigger, Buttons.RightTrigger, Buttons.LeftStick, Buttons.RightStick, Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadRight };
 
         static Controller()
@@ -353,7 +353,7 @@ namespace IndieEngine
         {
             /// <summary>Movement: left stick, dpad, arrows, WASD or numpad (up = +Y).</summary>
             LEFT_THUMBSTICK,
-            /// <summary>Looking: the right stick (up = +Y).</summary>
+            /// <summary>Looking (the game's look action): right stick, movement stick, dpad, arrows or WASD (up = +Y).</summary>
             RIGHT_THUMBSTICK
         }
     }

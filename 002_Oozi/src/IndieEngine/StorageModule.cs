@@ -37,7 +37,7 @@ namespace IndieEngine
 
         string FilePath
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), applicationName, "save.txt"); }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), applicationName, "save.txt"); }
         }
 
         public void LoadData(bool unused)

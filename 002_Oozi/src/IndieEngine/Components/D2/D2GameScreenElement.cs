@@ -15,9 +15,10 @@ namespace IndieEngine.Components.D2
     public class D2GameScreenElement : D2Group
     {
         /// <summary>
-        /// Clip indices of a [Show, Idle, Hide] element; ENDED is past the last clip.
+        /// Clip indices of a [Show, Idle, Hide] element; ENDED (done, no longer SHOW or HIDE) plays
+        /// the idle clip.
         /// </summary>
-        public enum States { SHOW, IDLE, HIDE, ENDED }
+        public enum States { SHOW, IDLE, HIDE, ENDED = IDLE }
 
         private GameScreenElement gameScreenElement;
         public GameScreenElement GameScreenElement { get { return gameScreenElement; } set{gameScreenElement = value; 

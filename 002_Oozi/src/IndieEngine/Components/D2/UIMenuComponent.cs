@@ -11,6 +11,7 @@ namespace IndieEngine.Components.D2
     /// to ProcessAction; a new press of back (113733) sends "menu_back". Input is read only while
     /// ControlEnabled, once per real update: not on Update(TimeSpan.Zero) refreshes and not on the
     /// first update after the component was idle, so the press that opened a menu does not act in it.
+    /// It starts disabled (neither updated nor drawn) until the state that shows it enables it.
     /// </summary>
     public class UIMenuComponent : D2Component
     {
@@ -49,6 +50,7 @@ namespace IndieEngine.Components.D2
         public UIMenuComponent(GameObject owner)
             : base(owner, true)
         {
+            Enabled = false;
             IsCyclic = true;
             EnableControlWhenAnimationsFinished = true;
         }
