@@ -34,6 +34,10 @@ namespace Oozi.Tests
         public TheGame Game { get; private set; }
         public bool ExitRequested { get; private set; }
         public string SaveFolder { get; private set; }
+        /// <summary>
+        /// The states the first menu passed through, from its first frame to the main menu.
+        /// </summary>
+        public List<string> StartStates { get; private set; }
 
         public GameFixture()
         {
@@ -46,6 +50,16 @@ namespace Oozi.Tests
                 Game = new TheGame(new string[0]);
                 Game.Exiting += (sender, args) => ExitRequested = true;
                 Game.RunOneFrame();
+                StartStates = new List<string>();
+                FramesUntil(() =>
+                {
+                    string state = UIMenu.Get.StateMachine.CurrentState.GetType().Name;
+                    if (StartStates.Count == 0 || StartStates[StartStates.Count - 1] != state)
+                    {
+                        StartStates.Add(state);
+                    }
+                    return state == "MainMenuState";
+                }, 20);
             });
         }
 
@@ -125,6 +139,10 @@ namespace Oozi.Tests
         public void Dispose()
         {
             work.CompleteAdding();
+            if (Directory.Exists(SaveFolder))
+            {
+                Directory.Delete(SaveFolder, true);
+            }
         }
     }
 

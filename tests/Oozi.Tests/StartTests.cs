@@ -25,10 +25,8 @@ namespace Oozi.Tests
         [Fact]
         public void TheMenuReachesTheMainMenuFromTheSplashScreen()
         {
-            fixture.Run(() =>
-            {
-                fixture.FramesUntil(() => UIMenu.Get.StateMachine.CurrentState.GetType().Name == "MainMenuState", 20);
-            });
+            // On PC the keyboard is the main controller from the start, so no "press start" is asked.
+            Assert.Equal(new[] { "SplashScreenState", "WaitForMenuReadyState", "LoadingSaveState", "MainMenuState" }, fixture.StartStates);
         }
 
         [Fact]

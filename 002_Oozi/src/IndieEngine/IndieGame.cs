@@ -128,11 +128,15 @@ namespace IndieEngine
             base.Update(gameTime);
         }
 
+        /// <summary>
+        /// Each request clears everything made before it, so two requests in one frame leave only
+        /// what the second one's callback makes.
+        /// </summary>
         void ProcessClearRequests()
         {
             while (true)
             {
-                AfterClearedDelegate[] afters;
+                AfterClearedDelegate after;
                 List<GameObject> removed = new List<GameObject>();
                 lock (sync)
                 {
@@ -140,8 +144,8 @@ namespace IndieEngine
                     {
                         return;
                     }
-                    afters = clearRequests.ToArray();
-                    clearRequests.Clear();
+                    after = clearRequests[0];
+                    clearRequests.RemoveAt(0);
                     removed.AddRange(gameObjects);
                     removed.AddRange(workerObjects);
                     gameObjects.Clear();
@@ -152,12 +156,9 @@ namespace IndieEngine
                     gameObject.OnRemoved();
                 }
                 GraphicsModule.Get.ClearUI();
-                foreach (AfterClearedDelegate after in afters)
+                if (after != null)
                 {
-                    if (after != null)
-                    {
-                        after();
-                    }
+                    after();
                 }
             }
         }
