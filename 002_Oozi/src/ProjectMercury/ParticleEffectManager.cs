@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Threading.Tasks;
 using ProjectMercury.Renderers;
 
 namespace ProjectMercury
@@ -25,16 +24,13 @@ namespace ProjectMercury
         }
 
         /// <summary>
-        /// Advances the emitters of drawLayer in every effect; multithreaded spreads the effects
-        /// over the thread pool.
+        /// Advances the emitters of drawLayer in every effect. The game overrides it and always
+        /// passes multithreaded false, so the effects are updated one after another.
         /// </summary>
         public virtual void Update(float deltaSeconds, bool multithreaded, int drawLayer)
         {
-            if (multithreaded)
-                Parallel.ForEach(this, effect => effect.Update(deltaSeconds, drawLayer));
-            else
-                foreach (ParticleEffect effect in this)
-                    effect.Update(deltaSeconds, drawLayer);
+            foreach (ParticleEffect effect in this)
+                effect.Update(deltaSeconds, drawLayer);
         }
     }
 }

@@ -74,14 +74,7 @@ namespace IndieEngine.Components.D2
             }
             scaleDrawValue = Scale * parentScale;
             Vector2 size = Size * scaleDrawValue;
-            Vector2 anchor = Vector2.Zero;
-            if (HorizontalAlignment == HorizontalAlignmentType.CENTER)
-                anchor.X = (parentSize.X - size.X) / 2;
-            else if (HorizontalAlignment == HorizontalAlignmentType.RIGHT)
-                anchor.X = parentSize.X - size.X;
-            if (VerticalAlignment == VerticalAlignmentType.CENTER)
-                anchor.Y = (parentSize.Y - size.Y) / 2;
-            positionDrawValue = parentPosition + anchor + (Position + PositionModifier) * parentScale;
+            positionDrawValue = parentPosition + Align(parentSize, size, HorizontalAlignment, VerticalAlignment) + (Position + PositionModifier) * parentScale;
 
             Color c = Color;
             colorDrawValue = new Color(c.R * parentColor.R / 255, c.G * parentColor.G / 255, c.B * parentColor.B / 255,
@@ -122,6 +115,22 @@ namespace IndieEngine.Components.D2
 
         public virtual void OnDeselected()
         {
+        }
+
+        /// <summary>
+        /// The offset that places a box of the given size inside a container under the alignments
+        /// (left and top stay at zero).
+        /// </summary>
+        protected static Vector2 Align(Vector2 container, Vector2 size, HorizontalAlignmentType horizontal, VerticalAlignmentType vertical)
+        {
+            Vector2 offset = Vector2.Zero;
+            if (horizontal == HorizontalAlignmentType.CENTER)
+                offset.X = (container.X - size.X) / 2;
+            else if (horizontal == HorizontalAlignmentType.RIGHT)
+                offset.X = container.X - size.X;
+            if (vertical == VerticalAlignmentType.CENTER)
+                offset.Y = (container.Y - size.Y) / 2;
+            return offset;
         }
 
         /// <summary>Straight colour to the premultiplied tint SpriteBatch expects.</summary>

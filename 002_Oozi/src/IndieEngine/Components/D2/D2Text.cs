@@ -53,15 +53,7 @@ namespace IndieEngine.Components.D2
             if (isHiddenDrawValue || font == null || colorDrawValue.A == 0 || processedText.Length == 0)
                 return;
             Vector2 scale = new Vector2(FontSize, FontSize * yScale) * scaleDrawValue;
-            Vector2 box = Size * scaleDrawValue;
-            Vector2 text = textSize * scale;
-            Vector2 offset = Vector2.Zero;
-            if (TextHorizontalAlignment == HorizontalAlignmentType.CENTER)
-                offset.X = (box.X - text.X) / 2;
-            else if (TextHorizontalAlignment == HorizontalAlignmentType.RIGHT)
-                offset.X = box.X - text.X;
-            if (TextVerticalAlignment == VerticalAlignmentType.CENTER)
-                offset.Y = (box.Y - text.Y) / 2;
+            Vector2 offset = Align(Size * scaleDrawValue, textSize * scale, TextHorizontalAlignment, TextVerticalAlignment);
             SpriteBatch spriteBatch = GraphicsModule.Get.SpriteBatch;
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             spriteBatch.DrawString(font, processedText, positionDrawValue + offset + screenOffset, Tint(), 0, Vector2.Zero, scale, SpriteEffects.None, 0);
