@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using IndieEngine;
 using IndieEngine.Components.D2;
 using Microsoft.Xna.Framework;
@@ -44,13 +43,7 @@ namespace Oozi.Tests
                 Configuration.BloomEnabled = false;
                 Controller.VibrationsEnabled = true;
 
-                GameState loaded = new GameState();
-                loaded.StartLoadingSaveFile();
-                while (StorageModule.Get.IsWorking)
-                {
-                    Thread.Sleep(1);
-                }
-                loaded.LoadFromStorageData();
+                GameState loaded = fixture.LoadSave();
                 Assert.Equal(5, loaded.StoryModeLevel);
                 Assert.Equal(1234, loaded.StoryModeScores[3]);
                 Assert.True(loaded.ChallengesUnlocked[7]);

@@ -136,6 +136,21 @@ namespace Oozi.Tests
             }
         }
 
+        /// <summary>
+        /// Reads the save into a fresh GameState as TheGame's constructor does at a start.
+        /// </summary>
+        public GameState LoadSave()
+        {
+            GameState state = new GameState();
+            state.StartLoadingSaveFile();
+            while (IndieEngine.StorageModule.Get.IsWorking)
+            {
+                Thread.Sleep(1);
+            }
+            state.LoadFromStorageData();
+            return state;
+        }
+
         public void Dispose()
         {
             work.CompleteAdding();

@@ -1,4 +1,3 @@
-using System.Threading;
 using IndieEngine;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -35,12 +34,8 @@ namespace Oozi.Tests
             fixture.Run(() =>
             {
                 MainMenu();
-                fixture.Game.GameState.GameEverStarted = true;
-                Press(Keys.Down, Keys.Enter);
-                At("ChooseModeState");
-                Press(Keys.Down, Keys.Enter);
-                // Continue or new game; the new game asks before it overwrites the save (Left wraps to yes).
-                At("NewGameState");
+                NewGame();
+                // The new game asks before it overwrites the save (Left wraps to yes).
                 Press(Keys.Down, Keys.Down, Keys.Enter);
                 At("ConfirmOverwriteState");
                 Press(Keys.Left, Keys.Enter);
@@ -73,13 +68,7 @@ namespace Oozi.Tests
                 // The next start, as TheGame's constructor reads the save.
                 SoundModule.Get.UserSoundVolume = 1;
                 Configuration.BloomEnabled = bloom;
-                GameState next = new GameState();
-                next.StartLoadingSaveFile();
-                while (StorageModule.Get.IsWorking)
-                {
-                    Thread.Sleep(1);
-                }
-                next.LoadFromStorageData();
+                fixture.LoadSave();
                 Assert.True(System.IO.File.Exists(System.IO.Path.Combine(fixture.SaveFolder, "OoziEarthAdventure", "save.txt")));
                 Assert.Equal(0.3f, SoundModule.Get.UserSoundVolume, 3);
                 Assert.Equal(!bloom, Configuration.BloomEnabled);
@@ -92,12 +81,8 @@ namespace Oozi.Tests
             fixture.Run(() =>
             {
                 MainMenu();
-                fixture.Game.GameState.GameEverStarted = true;
                 fixture.Game.GameState.StoryModeLevel = 3;
-                Press(Keys.Down, Keys.Enter);
-                At("ChooseModeState");
-                Press(Keys.Down, Keys.Enter);
-                At("NewGameState");
+                NewGame();
                 Press(Keys.Down, Keys.Enter);
                 // The choice opens on the furthest level reached (the fourth); one to the left is the third.
                 At("NewStoryChoiceState");
@@ -155,6 +140,18 @@ namespace Oozi.Tests
             Mouse.SetPosition(0, 0);
             fixture.FramesUntil(() => UIMenu.Get != old);
             At("MainMenuState");
+        }
+
+        /// <summary>
+        /// From the main menu, over a save already started, to the choice of continuing or a new game.
+        /// </summary>
+        void NewGame()
+        {
+            fixture.Game.GameState.GameEverStarted = true;
+            Press(Keys.Down, Keys.Enter);
+            At("ChooseModeState");
+            Press(Keys.Down, Keys.Enter);
+            At("NewGameState");
         }
 
         /// <summary>
