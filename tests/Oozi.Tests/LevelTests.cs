@@ -187,16 +187,19 @@ namespace Oozi.Tests
                 Load();
                 int start = Player.score;
                 // Run right: jump onto the jump platform and stomp it for the secret star above,
-                // then jump over the block before the end.
+                // then hop for the four secret stars a jump above the floor and over the block before
+                // the end.
                 fixture.FramesUntil(() =>
                 {
                     float x = Player.world.X;
                     bool platform = x > 2250 && Game.level.secretStarsCollected == 0;
-                    fixture.Hold(platform && x > 2390 ? new[] { Keys.Down } : platform || x > 4400 && x < 4600 ? new[] { Keys.Right, Keys.Space } : new[] { Keys.Right });
+                    // A jump from 210 before a star meets it at the top of the jump.
+                    bool hop = Player.isOnGround() && Array.Exists(new[] { 3000, 3300, 4900, 5150 }, star => x > star - 260 && x < star - 160) || x > 4400 && x < 4600;
+                    fixture.Hold(platform && x > 2390 ? new[] { Keys.Down } : platform || hop ? new[] { Keys.Right, Keys.Space } : new[] { Keys.Right });
                     return Game.level.levelCompleteScreen.isPresented();
                 }, 30, Step);
                 fixture.Hold();
-                Assert.Equal(1, Game.level.secretStarsCollected);
+                Assert.Equal(5, Game.level.secretStarsCollected);
                 int gained = Player.score - start;
                 fixture.Tap(Keys.Enter);
                 fixture.FramesUntil(() => Game.IsLoading, 5, Step);
@@ -206,7 +209,7 @@ namespace Oozi.Tests
                 string save = File.ReadAllText(Path.Combine(fixture.SaveFolder, "OoziEarthAdventure", "save.txt"));
                 Assert.Contains("StoryModeLevel=1\n", save);
                 Assert.Contains("StoryModeScores0=" + gained + "\n", save);
-                Assert.Contains("StoryStarsObtained0=1\n", save);
+                Assert.Contains("StoryStarsObtained0=5\n", save);
             });
         }
 
