@@ -132,6 +132,8 @@ namespace Oozi
                         diffInfo.PreUpdate();
                     }
                     public void SelectNormal() {
+                        selectedItem = 1;
+                        OnElementSelected(traversionList[selectedItem], false);
                     }
                 }
                 public override void Update(TimeSpan timeSpan)

@@ -18,6 +18,11 @@ namespace Oozi.Tests
     /// </summary>
     public sealed class GameFixture : IDisposable
     {
+        /// <summary>
+        /// The largest frame step the level physics takes.
+        /// </summary>
+        public const float Step = 0.05f;
+
         static readonly MethodInfo update = typeof(Game).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic);
         static readonly MethodInfo draw = typeof(Game).GetMethod("Draw", BindingFlags.Instance | BindingFlags.NonPublic);
         // Runs the work other threads (the level loader) queue for the graphics thread, as the
@@ -134,6 +139,45 @@ namespace Oozi.Tests
                     Thread.Sleep(2);
                 }
             }
+        }
+
+        /// <summary>
+        /// Waits out a level load: a key passes the loading screen, then the start screens run
+        /// until the player stands at the start checkpoint.
+        /// </summary>
+        public void Play()
+        {
+            FramesUntil(() => Game.level != null && !Game.IsLoading);
+            for (int i = 0; i < 100 && Game.gameScreenLoading.Enabled; i++)
+            {
+                Tap(Keys.LeftControl);
+            }
+            FramesUntil(() => Game.level.player.isIdling() && Game.level.player.isOnGround(), 10, Step);
+        }
+
+        /// <summary>
+        /// Runs a story map of the base layouts from its start to its level-complete screen with the
+        /// game's keys, collecting the secret stars on the way: Level_0101's map (world 1) or a
+        /// world's base map (Level_0201, Level_0301, Level_0401).
+        /// </summary>
+        public void RunToTheEnd()
+        {
+            Level level = Game.level;
+            Player player = level.player;
+            // Level_0101: the jump platform is stomped for the secret star above it and the block
+            // before the end is jumped over. The base maps: world 2's lava pit is jumped over.
+            int[] secretStars = level.WorldNumber == 1 ? new[] { 3000, 3300, 4900, 5150 } : new[] { 1200, 2500, 4800, 5600, 6800 };
+            FramesUntil(() =>
+            {
+                float x = player.world.X;
+                bool platform = level.WorldNumber == 1 && x > 2250 && level.secretStarsCollected == 0;
+                // A jump from 210 before a star meets it at the top of the jump.
+                bool hop = player.isOnGround() && Array.Exists(secretStars, star => x > star - 260 && x < star - 160)
+                    || level.WorldNumber == 1 && x > 4400 && x < 4600 || level.WorldNumber == 2 && x > 3350 && x < 3450;
+                Hold(platform && x > 2390 ? new[] { Keys.Down } : platform || hop ? new[] { Keys.Right, Keys.Space } : new[] { Keys.Right });
+                return level.levelCompleteScreen.isPresented();
+            }, 30, Step);
+            Hold();
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Oozi.Tests
     [Collection("game")]
     public class LevelTests
     {
-        const float Step = 0.05f;
+        const float Step = GameFixture.Step;
         readonly GameFixture fixture;
 
         public LevelTests(GameFixture fixture)
@@ -36,21 +36,7 @@ namespace Oozi.Tests
             Game.IsArcade = arcade;
             Game.LoadLevel("Level_0101");
             fixture.Frame();
-            Play();
-        }
-
-        /// <summary>
-        /// Waits out a level load: a key passes the loading screen, then the start screens run
-        /// until the player stands at the start checkpoint.
-        /// </summary>
-        void Play()
-        {
-            fixture.FramesUntil(() => Game.level != null && !Game.IsLoading);
-            for (int i = 0; i < 100 && Game.gameScreenLoading.Enabled; i++)
-            {
-                fixture.Tap(Keys.LeftControl);
-            }
-            fixture.FramesUntil(() => Player.isIdling() && Player.isOnGround(), 10, Step);
+            fixture.Play();
         }
 
         [Fact]
@@ -186,24 +172,12 @@ namespace Oozi.Tests
                 Game.GameState.StoryModeLevel = Game.GameState.StoryModeScores[0] = Game.GameState.StoryStarsObtained[0] = 0;
                 Load();
                 int start = Player.score;
-                // Run right: jump onto the jump platform and stomp it for the secret star above,
-                // then hop for the four secret stars a jump above the floor and over the block before
-                // the end.
-                fixture.FramesUntil(() =>
-                {
-                    float x = Player.world.X;
-                    bool platform = x > 2250 && Game.level.secretStarsCollected == 0;
-                    // A jump from 210 before a star meets it at the top of the jump.
-                    bool hop = Player.isOnGround() && Array.Exists(new[] { 3000, 3300, 4900, 5150 }, star => x > star - 260 && x < star - 160) || x > 4400 && x < 4600;
-                    fixture.Hold(platform && x > 2390 ? new[] { Keys.Down } : platform || hop ? new[] { Keys.Right, Keys.Space } : new[] { Keys.Right });
-                    return Game.level.levelCompleteScreen.isPresented();
-                }, 30, Step);
-                fixture.Hold();
+                fixture.RunToTheEnd();
                 Assert.Equal(5, Game.level.secretStarsCollected);
                 int gained = Player.score - start;
                 fixture.Tap(Keys.Enter);
                 fixture.FramesUntil(() => Game.IsLoading, 5, Step);
-                Play();
+                fixture.Play();
                 Assert.Equal("Level_0102", Game.level.levelName);
 
                 string save = File.ReadAllText(Path.Combine(fixture.SaveFolder, "OoziEarthAdventure", "save.txt"));

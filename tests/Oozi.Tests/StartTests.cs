@@ -29,10 +29,11 @@ namespace Oozi.Tests
         }
 
         [Fact]
-        public void ANewGameOverASaveLoadsTheFirstStoryLevel()
+        public void ANewGameOnEasyOverASavePlaysTheFirstStoryLevelsEasyMap()
         {
             fixture.Run(() =>
             {
+                TheGame game = fixture.Game;
                 MainMenu();
                 NewGame();
                 // The new game asks before it overwrites the save (Left wraps to yes).
@@ -40,10 +41,18 @@ namespace Oozi.Tests
                 At("ConfirmOverwriteState");
                 Press(Keys.Left, Keys.Enter);
                 At("ChooseDifficultyState");
-                Press(Keys.Down, Keys.Down, Keys.Enter);
-                // The intro movie plays and the first level loads.
-                LoadingScreen("Level_0101");
-                Assert.False(fixture.Game.IsArcade);
+                // The popup opens on normal; easy is the first choice.
+                Press(Keys.Up, Keys.Enter);
+                // The intro movie plays and the first level loads from its easy-mode map.
+                fixture.Play();
+                Assert.Equal("Casual/Level_0101_Cas", game.level.levelName);
+                Assert.Equal("Level_0101", game.level.originalLevelName);
+                Assert.True(game.GameState.IsEasy);
+                Assert.False(game.IsArcade);
+                fixture.Hold(Keys.Right);
+                fixture.FramesUntil(() => game.level.activedCheckPoint.id == 11, 15, GameFixture.Step);
+                fixture.Hold();
+                game.GameState.IsEasy = false;
             });
         }
 
@@ -76,19 +85,44 @@ namespace Oozi.Tests
         }
 
         [Fact]
-        public void TheStoryLevelChoiceStartsTheChosenLevel()
+        public void TheFifthLevelOfEachWorldChosenInTheStoryChoiceIsPlayedToItsEndAndUnlocksItsChallengesAndArcadeLevel()
         {
             fixture.Run(() =>
             {
-                MainMenu();
-                fixture.Game.GameState.StoryModeLevel = 3;
-                NewGame();
-                Press(Keys.Down, Keys.Enter);
-                // The choice opens on the furthest level reached (the fourth); one to the left is the third.
-                At("NewStoryChoiceState");
-                Press(Keys.Left, Keys.Enter);
-                LoadingScreen("Level_0103");
-                Assert.False(fixture.Game.IsArcade);
+                TheGame game = fixture.Game;
+                for (int world = 1; world <= 4; world++)
+                {
+                    string name = "Level_0" + world + "05";
+                    int index = game.FindLevelIndex(name), group = 11 * (world - 1);
+                    MainMenu();
+                    game.GameState.StoryModeLevel = index;
+                    game.GameState.ArcadeLevelsUnlocked = 0;
+                    game.GameState.ChallengesUnlocked[4 + group] = game.GameState.ChallengesUnlocked[10 + group] = false;
+                    NewGame();
+                    Press(Keys.Down, Keys.Enter);
+                    // The choice opens on the furthest level reached.
+                    At("NewStoryChoiceState");
+                    Press(Keys.Enter);
+                    fixture.Play();
+                    Assert.Equal(name, game.level.levelName);
+                    Assert.Equal(world, game.level.WorldNumber);
+                    fixture.RunToTheEnd();
+                    Assert.Equal(5, game.level.secretStarsCollected);
+
+                    // The next key goes on to the world's sixth level, saving first: the fifth
+                    // level's challenge, the one its five secret stars unlock and the arcade
+                    // levels up to it (one story level a world is left out) are in the save.
+                    fixture.Tap(Keys.Enter);
+                    LoadingScreen("Level_0" + world + "06", () =>
+                    {
+                        GameState saved = fixture.LoadSave();
+                        Assert.True(saved.ChallengesUnlocked[4 + group]);
+                        Assert.True(saved.ChallengesUnlocked[10 + group]);
+                        Assert.Equal(index + 1 - (world - 1), saved.ArcadeLevelsUnlocked);
+                        Assert.Equal(5, saved.StoryStarsObtained[index]);
+                        Assert.Equal(index + 1, saved.StoryModeLevel);
+                    });
+                }
             });
         }
 
@@ -111,20 +145,44 @@ namespace Oozi.Tests
         }
 
         [Fact]
-        public void TheArcadeChoiceStartsTheChosenLevel()
+        public void AnArcadeLevelRestartsFromItsPauseMenuAndItsEndReturnsToTheArcadeChoice()
         {
             fixture.Run(() =>
             {
+                TheGame game = fixture.Game;
                 MainMenu();
-                fixture.Game.GameState.ArcadeLevelsUnlocked = 7;
+                game.GameState.ArcadeLevelsUnlocked = 7;
+                game.GameState.ArcadesCompleted[4] = false;
                 Press(Keys.Down, Keys.Enter);
                 At("ChooseModeState");
                 Press(Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
-                // Arcade levels leave out each world's sixth story level: the seventh is Level_0202.
+                // The list opens on the first; the fifth is Level_0105.
                 At("ArcadeChoiceState");
-                Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
-                LoadingScreen("Level_0202");
-                Assert.True(fixture.Game.IsArcade);
+                Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+                fixture.Play();
+                Assert.True(game.IsArcade);
+                Assert.Equal("Level_0105", game.level.levelName);
+                Assert.NotNull(game.level.uiTimer);
+
+                // The pause menu's first choice, restart, asks first (Left wraps to yes) and starts
+                // the level over.
+                fixture.Hold(Keys.Right);
+                fixture.FramesUntil(() => game.level.player.world.X > 1000, 5, GameFixture.Step);
+                fixture.Hold();
+                Press(Keys.Escape);
+                At("MainMenuState");
+                Press(Keys.Down, Keys.Enter);
+                At("ConfirmRestartState");
+                Press(Keys.Left, Keys.Enter);
+                fixture.FramesUntil(() => !game.IsPaused && game.level.player.isIdling() && game.level.player.isOnGround(), 10, GameFixture.Step);
+                Assert.Equal(new Microsoft.Xna.Framework.Vector3(200, 1500, 0), game.level.player.world);
+
+                // Its end stores the arcade result and the next key goes back to the arcade choice.
+                fixture.RunToTheEnd();
+                fixture.Tap(Keys.Enter);
+                fixture.FramesUntil(() => !game.IsLoading && UIMenu.Get.StateMachine.CurrentState.GetType().Name == "ArcadeChoiceState", 10);
+                Assert.True(fixture.LoadSave().ArcadesCompleted[4]);
+                game.IsArcade = false;
             });
         }
 
@@ -171,15 +229,17 @@ namespace Oozi.Tests
         }
 
         /// <summary>
-        /// The requested level's load reaches its loading screen. The test ends the load there (a
-        /// level without a map would leave the game loading) and goes back to the main menu.
+        /// The requested level's load reaches its loading screen, where the check runs. The test
+        /// ends the load there (a level without a map would leave the game loading) and goes back
+        /// to the main menu.
         /// </summary>
-        void LoadingScreen(string level)
+        void LoadingScreen(string level, System.Action check = null)
         {
             TheGame game = fixture.Game;
             fixture.FramesUntil(() => game.gameScreenLoading.Visible, 10);
             Assert.True(game.IsLoading);
             Assert.Equal(game.FindLevelIndex(level), game.LevelIndex);
+            check?.Invoke();
             game.gameScreenLoading.Enabled = game.gameScreenLoading.Visible = false;
             game.IsLoading = false;
             game.ReturnToMainMenu();
