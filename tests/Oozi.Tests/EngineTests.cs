@@ -137,6 +137,8 @@ namespace Oozi.Tests
             fixture.Run(() =>
             {
                 OoziParticleManager particles = fixture.Game.ParticleManager;
+                // A level's last frame leaves its triggers (its environmental effects) queued.
+                particles.PrepareParticlesForDrawing();
                 particles.TerminateAll();
                 particles.TriggerParticle("menu_A", new Vector2(100, 100));
                 particles.PrepareParticlesForDrawing();
