@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using IndieEngine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -109,13 +110,14 @@ namespace Oozi.Tests
         }
 
         /// <summary>
-        /// One frame of TheGame (update, particles, queued graphics work, draw); call on the game
-        /// thread.
+        /// One frame of TheGame (the framework's own update, which frees finished sounds, then the
+        /// game's update, particles, queued graphics work, draw); call on the game thread.
         /// </summary>
         public GameTime Frame(float seconds = 1 / 60f)
         {
             total += TimeSpan.FromSeconds(seconds);
             GameTime gameTime = new GameTime(total, TimeSpan.FromSeconds(seconds));
+            FrameworkDispatcher.Update();
             update.Invoke(Game, new object[] { gameTime });
             Game.ParticleManager.UpdateParticles();
             runQueued.Invoke(null, null);
@@ -178,6 +180,36 @@ namespace Oozi.Tests
                 return level.levelCompleteScreen.isPresented();
             }, 30, Step);
             Hold();
+        }
+
+        /// <summary>
+        /// Back to the main menu by the game's own path, ready for keys. The pointer rests in a
+        /// corner, away from the items it would hover (a level in play keeps it pinned).
+        /// </summary>
+        public void MainMenu()
+        {
+            UIMenu old = UIMenu.Get;
+            Game.ReturnToMainMenu();
+            InputModule.Get.MouseControl.PinMouse = false;
+            Mouse.SetPosition(0, 0);
+            FramesUntil(() => UIMenu.Get != old);
+            At("MainMenuState");
+        }
+
+        /// <summary>
+        /// Waits for the menu state and a second in it, by which its elements are shown and take keys.
+        /// </summary>
+        public void At(string state)
+        {
+            FramesUntil(() => UIMenu.Get.StateMachine.CurrentState.GetType().Name == state && UIMenu.Get.StateMachine.TimeInActiveState > 1, 10);
+        }
+
+        public void Press(params Keys[] keys)
+        {
+            foreach (Keys key in keys)
+            {
+                Tap(key);
+            }
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Oozi.Tests
     [Collection("game")]
     public class SoundTests
     {
-        const float Step = 0.05f;
+        const float Step = GameFixture.Step;
         // The instances SoundEffect.Play has started (MonoGame's pool) and the effect each plays.
         static readonly FieldInfo started = typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool").GetField("_playingInstances", BindingFlags.Static | BindingFlags.NonPublic);
         static readonly FieldInfo effect = typeof(SoundEffectInstance).GetField("_effect", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -42,7 +42,7 @@ namespace Oozi.Tests
             {
                 Game.LoadLevel("Level_0101");
                 fixture.Frame();
-                Play();
+                fixture.Play();
                 // The first level (even index) of world 1 plays the world1a set, and a song that
                 // ends is followed by one of the same set.
                 Song world1a = Game.Content.Load<Song>("World_1");
@@ -69,10 +69,8 @@ namespace Oozi.Tests
             {
                 Game.LoadLevel("Level_0101");
                 fixture.Frame();
-                Play();
-                // Running into the first star plays one of the star sounds where the star was. The
-                // run loop frees finished sounds each frame (the fixture's frames don't): free them.
-                FrameworkDispatcher.Update();
+                fixture.Play();
+                // Running into the first star plays one of the star sounds where the star was.
                 fixture.Hold(Keys.Right);
                 fixture.FramesUntil(() => Game.level.layerStar.stars[0].dead, 2, Step);
                 fixture.Hold();
@@ -100,33 +98,32 @@ namespace Oozi.Tests
             fixture.Run(() =>
             {
                 float sound = SoundModule.Get.UserSoundVolume, music = MusicModule.Get.UserMusicVolume;
-                MainMenu();
-                Press(Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
-                At("OptionsState");
+                fixture.MainMenu();
+                fixture.Press(Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+                fixture.At("OptionsState");
                 // The sound volume (the first item): emptied, then two steps; each step plays a star
                 // sound at the new volume.
-                Press(Keys.Down);
+                fixture.Press(Keys.Down);
                 for (int i = 0; i < 10; i++)
                 {
-                    Press(Keys.Left);
+                    fixture.Press(Keys.Left);
                 }
-                FrameworkDispatcher.Update();
-                Press(Keys.Right, Keys.Right);
+                fixture.Press(Keys.Right, Keys.Right);
                 Assert.Equal(0.2f * SoundModule.Get.GameVolume, Started("Star_Collect_01").Last().Volume, 3);
                 // The music volume (the second item): emptied, then four steps, for the menu's song.
-                Press(Keys.Down);
+                fixture.Press(Keys.Down);
                 for (int i = 0; i < 10; i++)
                 {
-                    Press(Keys.Left);
+                    fixture.Press(Keys.Left);
                 }
                 Assert.Equal(0, MediaPlayer.Volume, 3);
-                Press(Keys.Right, Keys.Right, Keys.Right, Keys.Right);
+                fixture.Press(Keys.Right, Keys.Right, Keys.Right, Keys.Right);
                 Assert.Equal(0.4f * MusicModule.Get.GameMusicVolume, MediaPlayer.Volume, 3);
                 Assert.Same(Game.Content.Load<Song>("Menu"), MediaPlayer.Queue.ActiveSong);
                 SoundModule.Get.UserSoundVolume = sound;
                 MusicModule.Get.UserMusicVolume = music;
-                Press(Keys.Escape);
-                At("MainMenuState");
+                fixture.Press(Keys.Escape);
+                fixture.At("MainMenuState");
             });
         }
 
@@ -162,44 +159,5 @@ namespace Oozi.Tests
             return ((List<SoundEffectInstance>)started.GetValue(null)).Where(instance => sounds.Contains((SoundEffect)effect.GetValue(instance)));
         }
 
-        /// <summary>
-        /// Waits out a level load as LevelTests does: a key passes the loading screen, then the
-        /// start screens run until the player stands at the start.
-        /// </summary>
-        void Play()
-        {
-            fixture.FramesUntil(() => Game.level != null && !Game.IsLoading);
-            for (int i = 0; i < 100 && Game.gameScreenLoading.Enabled; i++)
-            {
-                fixture.Tap(Keys.LeftControl);
-            }
-            fixture.FramesUntil(() => Game.level.player.isIdling() && Game.level.player.isOnGround(), 10, Step);
-        }
-
-        /// <summary>
-        /// Back to the main menu by the game's own path, ready for keys, as StartTests does.
-        /// </summary>
-        void MainMenu()
-        {
-            UIMenu old = UIMenu.Get;
-            Game.ReturnToMainMenu();
-            InputModule.Get.MouseControl.PinMouse = false;
-            Mouse.SetPosition(0, 0);
-            fixture.FramesUntil(() => UIMenu.Get != old);
-            At("MainMenuState");
-        }
-
-        void At(string state)
-        {
-            fixture.FramesUntil(() => UIMenu.Get.StateMachine.CurrentState.GetType().Name == state && UIMenu.Get.StateMachine.TimeInActiveState > 1, 10);
-        }
-
-        void Press(params Keys[] keys)
-        {
-            foreach (Keys key in keys)
-            {
-                fixture.Tap(key);
-            }
-        }
     }
 }

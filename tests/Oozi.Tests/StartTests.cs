@@ -34,15 +34,15 @@ namespace Oozi.Tests
             fixture.Run(() =>
             {
                 TheGame game = fixture.Game;
-                MainMenu();
+                fixture.MainMenu();
                 NewGame();
                 // The new game asks before it overwrites the save (Left wraps to yes).
-                Press(Keys.Down, Keys.Down, Keys.Enter);
-                At("ConfirmOverwriteState");
-                Press(Keys.Left, Keys.Enter);
-                At("ChooseDifficultyState");
+                fixture.Press(Keys.Down, Keys.Down, Keys.Enter);
+                fixture.At("ConfirmOverwriteState");
+                fixture.Press(Keys.Left, Keys.Enter);
+                fixture.At("ChooseDifficultyState");
                 // The popup opens on normal; easy is the first choice.
-                Press(Keys.Up, Keys.Enter);
+                fixture.Press(Keys.Up, Keys.Enter);
                 // The intro movie plays and the first level loads from its easy-mode map.
                 fixture.Play();
                 Assert.Equal("Casual/Level_0101_Cas", game.level.levelName);
@@ -61,18 +61,18 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                MainMenu();
+                fixture.MainMenu();
                 bool bloom = Configuration.BloomEnabled;
-                Press(Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
-                At("OptionsState");
+                fixture.Press(Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+                fixture.At("OptionsState");
                 // Sound volume: ten steps left empty the bar, three right set 0.3; then bloom (fourth) toggles.
-                Press(Keys.Down);
+                fixture.Press(Keys.Down);
                 for (int i = 0; i < 10; i++)
                 {
-                    Press(Keys.Left);
+                    fixture.Press(Keys.Left);
                 }
-                Press(Keys.Right, Keys.Right, Keys.Right, Keys.Down, Keys.Down, Keys.Down, Keys.Enter, Keys.Escape);
-                At("MainMenuState");
+                fixture.Press(Keys.Right, Keys.Right, Keys.Right, Keys.Down, Keys.Down, Keys.Down, Keys.Enter, Keys.Escape);
+                fixture.At("MainMenuState");
 
                 // The next start, as TheGame's constructor reads the save.
                 SoundModule.Get.UserSoundVolume = 1;
@@ -94,15 +94,15 @@ namespace Oozi.Tests
                 {
                     string name = "Level_0" + world + "05";
                     int index = game.FindLevelIndex(name), group = 11 * (world - 1);
-                    MainMenu();
+                    fixture.MainMenu();
                     game.GameState.StoryModeLevel = index;
                     game.GameState.ArcadeLevelsUnlocked = 0;
                     game.GameState.ChallengesUnlocked[4 + group] = game.GameState.ChallengesUnlocked[10 + group] = false;
                     NewGame();
-                    Press(Keys.Down, Keys.Enter);
+                    fixture.Press(Keys.Down, Keys.Enter);
                     // The choice opens on the furthest level reached.
-                    At("NewStoryChoiceState");
-                    Press(Keys.Enter);
+                    fixture.At("NewStoryChoiceState");
+                    fixture.Press(Keys.Enter);
                     fixture.Play();
                     Assert.Equal(name, game.level.levelName);
                     Assert.Equal(world, game.level.WorldNumber);
@@ -131,15 +131,15 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                MainMenu();
+                fixture.MainMenu();
                 fixture.Game.GameState.ArcadeLevelsUnlocked = 1;
                 fixture.Game.GameState.ChallengesUnlocked[1] = true;
-                Press(Keys.Down, Keys.Enter);
-                At("ChooseModeState");
-                Press(Keys.Down, Keys.Down, Keys.Enter);
+                fixture.Press(Keys.Down, Keys.Enter);
+                fixture.At("ChooseModeState");
+                fixture.Press(Keys.Down, Keys.Down, Keys.Enter);
                 // The list opens on the first challenge; the second is Ch_Level_03.
-                At("LevelChoiceState");
-                Press(Keys.Down, Keys.Enter);
+                fixture.At("LevelChoiceState");
+                fixture.Press(Keys.Down, Keys.Enter);
                 LoadingScreen("Ch_Level_03");
             });
         }
@@ -150,15 +150,15 @@ namespace Oozi.Tests
             fixture.Run(() =>
             {
                 TheGame game = fixture.Game;
-                MainMenu();
+                fixture.MainMenu();
                 game.GameState.ArcadeLevelsUnlocked = 7;
                 game.GameState.ArcadesCompleted[4] = false;
-                Press(Keys.Down, Keys.Enter);
-                At("ChooseModeState");
-                Press(Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+                fixture.Press(Keys.Down, Keys.Enter);
+                fixture.At("ChooseModeState");
+                fixture.Press(Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
                 // The list opens on the first; the fifth is Level_0105.
-                At("ArcadeChoiceState");
-                Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+                fixture.At("ArcadeChoiceState");
+                fixture.Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
                 fixture.Play();
                 Assert.True(game.IsArcade);
                 Assert.Equal("Level_0105", game.level.levelName);
@@ -169,11 +169,11 @@ namespace Oozi.Tests
                 fixture.Hold(Keys.Right);
                 fixture.FramesUntil(() => game.level.player.world.X > 1000, 5, GameFixture.Step);
                 fixture.Hold();
-                Press(Keys.Escape);
-                At("MainMenuState");
-                Press(Keys.Down, Keys.Enter);
-                At("ConfirmRestartState");
-                Press(Keys.Left, Keys.Enter);
+                fixture.Press(Keys.Escape);
+                fixture.At("MainMenuState");
+                fixture.Press(Keys.Down, Keys.Enter);
+                fixture.At("ConfirmRestartState");
+                fixture.Press(Keys.Left, Keys.Enter);
                 fixture.FramesUntil(() => !game.IsPaused && game.level.player.isIdling() && game.level.player.isOnGround(), 10, GameFixture.Step);
                 Assert.Equal(new Microsoft.Xna.Framework.Vector3(200, 1500, 0), game.level.player.world);
 
@@ -187,45 +187,15 @@ namespace Oozi.Tests
         }
 
         /// <summary>
-        /// Back to the main menu by the game's own path, ready for keys. The pointer rests in a
-        /// corner, away from the items it would hover (a level in play keeps it pinned).
-        /// </summary>
-        void MainMenu()
-        {
-            UIMenu old = UIMenu.Get;
-            fixture.Game.ReturnToMainMenu();
-            InputModule.Get.MouseControl.PinMouse = false;
-            Mouse.SetPosition(0, 0);
-            fixture.FramesUntil(() => UIMenu.Get != old);
-            At("MainMenuState");
-        }
-
-        /// <summary>
         /// From the main menu, over a save already started, to the choice of continuing or a new game.
         /// </summary>
         void NewGame()
         {
             fixture.Game.GameState.GameEverStarted = true;
-            Press(Keys.Down, Keys.Enter);
-            At("ChooseModeState");
-            Press(Keys.Down, Keys.Enter);
-            At("NewGameState");
-        }
-
-        /// <summary>
-        /// Waits for the menu state and a second in it, by which its elements are shown and take keys.
-        /// </summary>
-        void At(string state)
-        {
-            fixture.FramesUntil(() => UIMenu.Get.StateMachine.CurrentState.GetType().Name == state && UIMenu.Get.StateMachine.TimeInActiveState > 1, 10);
-        }
-
-        void Press(params Keys[] keys)
-        {
-            foreach (Keys key in keys)
-            {
-                fixture.Tap(key);
-            }
+            fixture.Press(Keys.Down, Keys.Enter);
+            fixture.At("ChooseModeState");
+            fixture.Press(Keys.Down, Keys.Enter);
+            fixture.At("NewGameState");
         }
 
         /// <summary>
