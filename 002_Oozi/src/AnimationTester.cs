@@ -73,7 +73,11 @@ namespace Oozi
             this.position = new Vector2[this.numberOfAnimation];
             for (int i = 0; i < this.numberOfAnimation; i++)
             {
-                this.animation[i] = AnimationUtil.loadAnimation(this.Content, path[i]);
+                // AnimationUtil.loadAnimation fixes the paths through TheGame, which the tester
+                // doesn't run: the same load without that.
+                this.animation[i] = this.Content.Load<AnimationDefinition>(path[i]);
+                this.animation[i].texture = this.Content.Load<Texture2D>(this.animation[i].textureName);
+                AnimationUtil.sampleAnimation(this.animation[i]);
 
                 // Centers each animation for the current zoom at load time; later zoom changes do
                 // not move these positions.
