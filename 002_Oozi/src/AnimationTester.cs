@@ -160,6 +160,8 @@ namespace Oozi
         protected override void Draw(GameTime gameTime)
         {
             this.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.CornflowerBlue, 1.0f, 0);
+            AnimationDefinition current = this.animation[this.animationIndex];
+            drawAnimation(new Vector3(this.position[this.animationIndex], 0), current.texture, current.GetVerticesForFrame(AnimationUtil.calculateVertexBufferIndex(current, gameTime, this._playTime)));
         }
 
         public void drawAnimation(Vector3 position, Texture2D texture, VertexPositionColorTexture[] vertexs)
