@@ -140,7 +140,9 @@ namespace Oozi.Tests
                 // The list opens on the first challenge; the second is Ch_Level_03.
                 fixture.At("LevelChoiceState");
                 fixture.Press(Keys.Down, Keys.Enter);
-                LoadingScreen("Ch_Level_03");
+                fixture.Play();
+                Assert.Equal(fixture.Game.FindLevelIndex("Ch_Level_03"), fixture.Game.LevelIndex);
+                Assert.Equal("Ch_Level_03", fixture.Game.level.levelName);
             });
         }
 
