@@ -250,7 +250,7 @@ namespace Oozi
 
         public void obslugaKolizjiZZiemia(IPhysics przedmiot)
         {
-            obslugaKolizjiZZiemia(przedmiot, this.boxMapCollision.findItems(przedmiot));
+            obslugaKolizjiZZiemia(przedmiot, this.boxMapCollision.findItems(przedmiot, new Vector3(przedmiot.translation, 0)));
         }
 
         public void obslugaKolizjiZZiemia(IPhysics przedmiot, List<IRegion> collisions)

@@ -18,7 +18,7 @@ namespace Oozi
 			flyParticle = "batFly";
 			deathParticle = "batRemove";
 			deathByStompParticle = "batRemove";
-			deathAnimation = loadAnimation("hit");
+			deathAnimation = loadAnimation("Hit");
 			
 			if(SequenceEngine.isContainSequence(script))
 			{

@@ -38,7 +38,7 @@ namespace Oozi
                 stomp = loadAnimation("stomp");
             else
             {
-                stomp = loadAnimation("Hit");
+                stomp = loadAnimation("hit");
             }
 
             // Only these two fire-monster names load crash clips; for all other names
