@@ -340,7 +340,10 @@ namespace Oozi
             }
             this.velocity = Vector2.Zero;
             level.player.score += score;
-            TheGame.Get.ParticleManager.TriggerParticle(hitParticle, world + collisionBox.center);
+            if (hitParticle != null)
+            {
+                TheGame.Get.ParticleManager.TriggerParticle(hitParticle, world + collisionBox.center);
+            }
             level.playSound("Enemy_Hit", world);
         }
 
