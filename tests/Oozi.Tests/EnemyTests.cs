@@ -13,7 +13,7 @@ namespace Oozi.Tests
     [Collection("game")]
     public class EnemyTests
     {
-        const float Step = 0.05f;
+        const float Step = GameFixture.Step;
         readonly GameFixture fixture;
 
         public EnemyTests(GameFixture fixture)
@@ -35,12 +35,7 @@ namespace Oozi.Tests
         {
             Game.LoadLevel(name);
             fixture.Frame();
-            fixture.FramesUntil(() => Game.level != null && !Game.IsLoading);
-            for (int i = 0; i < 100 && Game.gameScreenLoading.Enabled; i++)
-            {
-                fixture.Tap(Keys.LeftControl);
-            }
-            fixture.FramesUntil(() => Player.isIdling() && Player.isOnGround(), 10, Step);
+            fixture.Play();
         }
 
         Enemy Placed(int definitionId)
