@@ -72,6 +72,8 @@ namespace Oozi.Model
                     this.enemies[i] = level.createEnemy(spawnGameObjectId, this.startDiretion, Vector3.Zero, new Vector3[] { Vector3.Zero, new Vector3(50, 50, 0) });
                     this.enemies[i].LoadContent(this.level);
                     this.enemies[i].reset();
+                    // A dead pool member is a free slot, so the pool starts dead.
+                    this.enemies[i].dead = true;
                 }
                 // In enemy mode the region itself is marked dead; star mode leaves it alive.
                 this.dead = true;

@@ -296,6 +296,11 @@ namespace Oozi
             {
                 r.FindNeighbors(l2);
             }
+            // The machine regions load after the regions: a ground region adds itself to the
+            // collision layer, which the loops above walk.
+            machineRegionLayer = new LevelLayerMachineRegion(this, levelDefinition.machineLayer);
+            machineRegionLayer.Initialize();
+            layers.Add(machineRegionLayer);
 
             // A time limit of 0 in the map means 300.
             if (levelDefinition.timeLimit == 0)
@@ -2379,6 +2384,7 @@ namespace Oozi
 
         public void addEnemyToLoop(Enemy enemy)
         {
+            enemyLayer.AddEnemy(enemy);
         }
 
         public void loadDefinition(ModelGameObject gameObject)

@@ -14,7 +14,7 @@ namespace Oozi
     /// </summary>
     public class LevelLayerMachineRegion : LevelLayerAbstract, IStatistic
     {
-        protected Layer<Region> layer;
+        protected Layer<IRegion> layer;
 
         private BoxMap<MachineRegion> boxMap;
 
@@ -24,7 +24,7 @@ namespace Oozi
 
         protected float timeUnit;
 
-        public LevelLayerMachineRegion(ILevel level, Layer<Region> layer):base((Level)level, layer.name)
+        public LevelLayerMachineRegion(ILevel level, Layer<IRegion> layer):base((Level)level, layer.name)
         {
             this.layer = layer;
 

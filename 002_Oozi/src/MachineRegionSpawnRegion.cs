@@ -59,6 +59,8 @@ namespace Oozi
                 enemies[i] = EnemyFactory.createEnemy(spawnGameObjectId, startDiretion,Vector3.Zero, collision);
                 enemies[i].LoadContent(level);
                 enemies[i].reset();
+                // A dead pool member is a free slot, so the pool starts dead.
+                enemies[i].dead = true;
                 this.level.addEnemyToLoop(enemies[i]);
             }
             // Speed values only apply to EnemyFall, because they are written into FORCE_GRAVITY.
