@@ -248,7 +248,7 @@ namespace Oozi.Tests
         }
 
         [Fact]
-        public void WallsAndKeysTakeTheGlovedPlayerToWallJumpLookUpTurnAndPressTheButton()
+        public void WallsAndKeysTakeTheGlovedPlayerToWallJumpLookUpTurnPunchAndPressTheButton()
         {
             fixture.Run(() =>
             {
@@ -297,8 +297,18 @@ namespace Oozi.Tests
                 Place(1976, 900);
                 fixture.FramesUntil(() => Player.currentState == Player.playerWall, 2, Step);
 
-                // The button (6500) opens the door (6800).
+                // Landing on enemy 22 (EnemyStunPunch) stuns it; the action key punches it, which
+                // knocks it out.
                 fixture.Hold();
+                Enemy stunPunch = Game.level.enemyLayer.enemiesMap[22];
+                Place(stunPunch.world.X - 30, 1300);
+                fixture.FramesUntil(() => Player.isBouncing(), 1, Step);
+                fixture.Hold(Keys.E);
+                fixture.FramesUntil(() => Player.currentState == Player.punchState, 2, Step);
+                fixture.Hold();
+                fixture.FramesUntil(() => stunPunch.die, 2, Step);
+
+                // The button (6500) opens the door (6800).
                 Place(6480);
                 MachineDoor door = (MachineDoor)Game.level.machineLayer.map[14];
                 Assert.False(door.IsOpen());
