@@ -31,13 +31,6 @@ namespace Oozi.Tests
             get { return fixture.Game.level.player; }
         }
 
-        void Load(string name)
-        {
-            Game.LoadLevel(name);
-            fixture.Frame();
-            fixture.Play();
-        }
-
         Enemy Placed(int definitionId)
         {
             return Game.level.enemyLayer.enemies.Single(e => e.gameObject.definitionId == definitionId);
@@ -80,7 +73,7 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                Load("Level_0102");
+                fixture.Load("Level_0102");
                 // Enemy_01 patrols between the EnemyTurn regions at 1100 and 1900.
                 Enemy walker = Placed(211);
                 StandAt(900);
@@ -140,7 +133,7 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                Load("Level_0102");
+                fixture.Load("Level_0102");
                 // W1_Wasp_01 flies between markers 600 apart and the spider jumps where it stands.
                 Enemy wasp = Placed(685), spider = Placed(684), fish = Placed(674);
                 float spiderStart = spider.world.Y;
@@ -172,7 +165,7 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                Load("Level_0302");
+                fixture.Load("Level_0302");
                 // W3_RadioactiveMonster_03 (EnemyShoot) fires its pooled machine bullets to the left.
                 Enemy shooter = Placed(705);
                 MachineBullet[] pool = Game.level.machineLayer.machines.OfType<MachineBullet>().Where(b => b.gameObject.id == -(10000 + shooter.id)).ToArray();
@@ -206,7 +199,7 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                Load("Level_0402");
+                fixture.Load("Level_0402");
                 Enemy big = Placed(711);
                 StandAt(Ahead(big));
                 LandOn(big, true, () => big.die);
@@ -229,7 +222,7 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                Load("Level_0302");
+                fixture.Load("Level_0302");
                 // W3_BiohazardMonster_01 blows up under the stomp and the blast hurts the player.
                 Enemy exploder = Placed(698);
                 StandAt(Ahead(exploder));
@@ -265,7 +258,7 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                Load("Level_0202");
+                fixture.Load("Level_0202");
                 Enemy monster = Placed(688);
                 StandAt(Ahead(monster));
                 LandOn(monster, true, () => Player.health < 20);

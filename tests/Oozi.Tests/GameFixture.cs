@@ -144,6 +144,16 @@ namespace Oozi.Tests
         }
 
         /// <summary>
+        /// Loads the level through TheGame.LoadLevel and plays it to its start.
+        /// </summary>
+        public void Load(string name)
+        {
+            Game.LoadLevel(name);
+            Frame();
+            Play();
+        }
+
+        /// <summary>
         /// Waits out a level load: a key passes the loading screen, then the start screens run
         /// until the player stands at the start checkpoint.
         /// </summary>
