@@ -34,9 +34,7 @@ namespace Oozi.Tests
         void Load(bool arcade = false)
         {
             Game.IsArcade = arcade;
-            Game.LoadLevel("Level_0101");
-            fixture.Frame();
-            fixture.Play();
+            fixture.Load("Level_0101");
         }
 
         [Fact]

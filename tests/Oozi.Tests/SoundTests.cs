@@ -40,9 +40,7 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                Game.LoadLevel("Level_0101");
-                fixture.Frame();
-                fixture.Play();
+                fixture.Load("Level_0101");
                 // The first level (even index) of world 1 plays the world1a set, and a song that
                 // ends is followed by one of the same set.
                 Song world1a = Game.Content.Load<Song>("World_1");
@@ -67,9 +65,7 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                Game.LoadLevel("Level_0101");
-                fixture.Frame();
-                fixture.Play();
+                fixture.Load("Level_0101");
                 // Running into the first star plays one of the star sounds where the star was.
                 fixture.Hold(Keys.Right);
                 fixture.FramesUntil(() => Game.level.layerStar.stars[0].dead, 2, Step);
