@@ -40,9 +40,7 @@ namespace Oozi.Tests
 
         void Load(string name)
         {
-            Game.LoadLevel(name);
-            fixture.Frame();
-            fixture.Play();
+            fixture.Load(name);
             Assert.Equal(name, Level.levelName);
             Assert.True(Level.isChallengeLevel());
         }
@@ -228,7 +226,14 @@ namespace Oozi.Tests
                 Load("Ch_Level_13");
                 fixture.Hold(Keys.Right);
                 Won(5);
+            });
+        }
 
+        [Fact]
+        public void ElectricityBelowTheFirstMachineAndADoorClosedTooLongFailTheirChallenges()
+        {
+            fixture.Run(() =>
+            {
                 // Falling more than 130 below machine 0 is electricity; the neutral layer that
                 // follows machine 0 is layers[17].
                 Load("Ep03_Ch_04");
@@ -241,6 +246,27 @@ namespace Oozi.Tests
                 Lost(3);
                 Assert.True(Player.deadState.Shocked);
                 Assert.True(follower.drawAll);
+
+                // The probe closes the door when the player comes near; passing while it is up
+                // keeps the door open, a door closed more than 3 s into its animation fails.
+                Load("Ep03_BonusCh_05");
+                MachineDoor door = Level.machineLayer.machines.OfType<MachineDoor>().Single();
+                Enemy probe = Level.enemyLayer.enemies.Single();
+                Assert.True(door.IsOpen());
+                fixture.FramesUntil(() => probe.world.Y < 1250, 6, Step);
+                fixture.Hold(Keys.Right);
+                Won(5);
+                Load("Ep03_BonusCh_05");
+                door = Level.machineLayer.machines.OfType<MachineDoor>().Single();
+                probe = Level.enemyLayer.enemies.Single();
+                fixture.FramesUntil(() => probe.world.Y > 1350, 6, Step);
+                fixture.Hold(Keys.Right);
+                fixture.FramesUntil(() => !door.IsOpen(), 3, Step);
+                fixture.Hold(Keys.Left);
+                Lost(8);
+                Assert.False(door.IsOpen());
+                Assert.InRange(door.animationTime, 3, 3.1f);
+                Assert.False(Player.die);
             });
         }
 
