@@ -808,7 +808,7 @@ namespace Oozi
 					delayTime -= timeSpan.TotalSecondsF();
 
 					if (delayTime < 0) {
-						machine.enemy.world += new Vector3(800, 0, 0) * timeSpan.TotalSecondsF() * machine.enemy.getDirectionFactor() * -1;
+						machine.enemy.world += new Vector3(800, 0, 0) * timeSpan.TotalSecondsF() * machine.enemy.getDirectionFactor();
 
 						if (!soundPlayed) {
 							Level.playSound("W1_Boss_Attack_02");

@@ -129,7 +129,6 @@ namespace Oozi
             fall = this.loadAnimation("fall");
             fallToIdle = this.loadAnimation("fall_To_Idle");
             fallToIdle.isLooped = false;
-            idle = this.loadAnimation("idle");
             idleToJump = this.loadAnimation("idle_To_Jump");
             impactFall = this.loadAnimation("impactFall");
             impactFallToStun = this.loadAnimation("impactFall_To_Stun");

@@ -752,11 +752,10 @@ namespace Oozi
                         TheGame.Get.ParticleManager.TriggerParticle("w3BossHit", machine.enemy.realPosition);
                         if (machine.cycle <= 1)
                         {
-                            Shift(typeof(StateRetreat));
-                            // WasHit is set after Shift, so Retreat's OnEnter still sees the false
-                            // set when the stun began and takes the unhit branch. The stomp branch
-                            // there does not run.
+                            // WasHit is set before the shift, which enters Retreat at once, so its
+                            // OnEnter takes the stomp branch.
                             machine.FindStateByType<StateRetreat>().WasHit = true;
+                            Shift(typeof(StateRetreat));
                         }
                         else
                         {
@@ -981,20 +980,19 @@ namespace Oozi
 
         /// <summary>
         /// Puts the boss back at the start and replays the versus screen. The Idle flags are
-        /// cleared after the shift, so OnEnter's GoToAttack01 = true is overridden. With every flag
-        /// false, Idle does not choose another attack on its own.
+        /// cleared before the shift, whose OnEnter then sets GoToAttack01 for the opening attack.
         /// </summary>
         public override void reset()
         {
             base.reset();
             world = initialPosition;
 
-            machine.Shift(typeof(BossStateMachine.StateVersusScreen));
-
             machine.FindStateByType<BossStateMachine.StateIdle>().GoToAttack01 = false;
             machine.FindStateByType<BossStateMachine.StateIdle>().GoToAttack02 = false;
             machine.FindStateByType<BossStateMachine.StateIdle>().GoToAttack03 = false;
             machine.FindStateByType<BossStateMachine.StateIdle>().GoToAttackRolling = false;
+
+            machine.Shift(typeof(BossStateMachine.StateVersusScreen));
 
             dead = false;
         }

@@ -296,11 +296,11 @@ namespace Oozi
         {
             base.reset();
             world = initialPosition;
-            machine.Shift(typeof(BossStateMachine.StateVersusScreen));
             machine.FindStateByType<BossStateMachine.StateIdle>().GoToAttack01 = false;
             machine.FindStateByType<BossStateMachine.StateIdle>().GoToAttack02 = false;
             machine.FindStateByType<BossStateMachine.StateIdle>().GoToAttack03 = false;
             machine.FindStateByType<BossStateMachine.StateIdle>().GoToAttackRolling = false;
+            machine.Shift(typeof(BossStateMachine.StateVersusScreen));
             dead = false;
         }
 

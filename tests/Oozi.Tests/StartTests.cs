@@ -109,19 +109,20 @@ namespace Oozi.Tests
                     fixture.RunToTheEnd();
                     Assert.Equal(5, game.level.secretStarsCollected);
 
-                    // The next key goes on to the world's sixth level, saving first: the fifth
-                    // level's challenge, the one its five secret stars unlock and the arcade
-                    // levels up to it (one story level a world is left out) are in the save.
+                    // The next key goes on to the world's sixth level, the boss level, saving
+                    // first: the fifth level's challenge, the one its five secret stars unlock and
+                    // the arcade levels up to it (one story level a world is left out) are in the
+                    // save.
                     fixture.Tap(Keys.Enter);
-                    LoadingScreen("Level_0" + world + "06", () =>
-                    {
-                        GameState saved = fixture.LoadSave();
-                        Assert.True(saved.ChallengesUnlocked[4 + group]);
-                        Assert.True(saved.ChallengesUnlocked[10 + group]);
-                        Assert.Equal(index + 1 - (world - 1), saved.ArcadeLevelsUnlocked);
-                        Assert.Equal(5, saved.StoryStarsObtained[index]);
-                        Assert.Equal(index + 1, saved.StoryModeLevel);
-                    });
+                    fixture.FramesUntil(() => game.IsLoading, 10);
+                    fixture.Play();
+                    Assert.Equal("Level_0" + world + "06", game.level.levelName);
+                    GameState saved = fixture.LoadSave();
+                    Assert.True(saved.ChallengesUnlocked[4 + group]);
+                    Assert.True(saved.ChallengesUnlocked[10 + group]);
+                    Assert.Equal(index + 1 - (world - 1), saved.ArcadeLevelsUnlocked);
+                    Assert.Equal(5, saved.StoryStarsObtained[index]);
+                    Assert.Equal(index + 1, saved.StoryModeLevel);
                 }
             });
         }
