@@ -37,7 +37,21 @@ namespace Oozi.Tests
 
         static object Field(object owner, string name)
         {
-            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        static int Cycle(Enemy boss)
+        {
+            return (int)Field(Field(boss, "machine"), "cycle");
+        }
+
+        /// <summary>
+        /// The animation each of the boss interface's three health icons plays: 0 show, 1 idle, 2
+        /// hide.
+        /// </summary>
+        int[] Health()
+        {
+            return Array.ConvertAll((D2GameScreenElement[])Field(Game.level.additionalUI, "healths"), e => e.GameScreenElement.PlayedAnimation);
         }
 
         /// <summary>
@@ -55,7 +69,8 @@ namespace Oozi.Tests
 
         /// <summary>
         /// Loads a boss level (its easy-mode map on easy) as Play does, checking that the boss's
-        /// versus screen shows while the player waits to appear; returns the boss.
+        /// versus screen shows while the player waits to appear, then the boss interface with its
+        /// three health icons and the boss song; returns the boss.
         /// </summary>
         Enemy Load(string name, List<string> states)
         {
@@ -80,6 +95,9 @@ namespace Oozi.Tests
             }, 10, Step);
             Assert.True(versus);
             Assert.False(versusScreen.Enabled);
+            Assert.True((bool)Field(Game.level.additionalUI, "isShown"));
+            Assert.DoesNotContain(2, Health());
+            Assert.Same(Game.Content.Load<Microsoft.Xna.Framework.Media.Song>("World_2_Boss"), Microsoft.Xna.Framework.Media.MediaPlayer.Queue.ActiveSong);
             return boss;
         }
 
@@ -129,6 +147,27 @@ namespace Oozi.Tests
             return states;
         }
 
+        /// <summary>
+        /// Fights the last boss until the condition holds: while it shoots, the player is put above
+        /// it, where it will be half a second later, and stomps.
+        /// </summary>
+        void Stomp(Enemy boss, Func<bool> until)
+        {
+            Vector3 last = boss.WorldCenter;
+            fixture.FramesUntil(() =>
+            {
+                Vector3 ahead = boss.WorldCenter + (boss.WorldCenter - last) * 11;
+                last = boss.WorldCenter;
+                if (State(boss) == "StateAttack01" && Player.isOnGround())
+                {
+                    Player.world = ahead - Player.collisionBox.center + new Vector3(0, -400, 0);
+                }
+                fixture.Hold(State(boss) == "StateAttack01" && !Player.isOnGround() ? new[] { Keys.Down } : new Keys[0]);
+                return until();
+            }, 40, Step);
+            fixture.Hold();
+        }
+
         [Fact]
         public void TheFirstBossStompedThreeTimesInItsEasyCyclesDiesAndItsCutSceneLeadsToTheSecondWorld()
         {
@@ -164,6 +203,7 @@ namespace Oozi.Tests
                 InOrder(states, "StateVersusScreen", "StateShowing", "StateIdle", "StateShooting", "StateHiding", "StateFly", "StateStomping",
                     "StateVulnerable", "StateHit", "StateFly", "StateStomping", "StateVulnerable", "StateHit", "StateFly", "StateStomping", "StateVulnerable", "StateDead");
                 Assert.False(Player.die || Player.dead);
+                Assert.Equal(new[] { 2, 2, 2 }, Health());
 
                 // The next key fades to the cut-scene, whose end loads the first level of world 2.
                 List<string> menu = AfterTheLevel("skel/Worlds/Movies/CutScene_PC_01/CutScene_PC_01_Idle",
@@ -183,24 +223,11 @@ namespace Oozi.Tests
             {
                 List<string> states = new List<string>();
                 Enemy boss = Load("Level_0406", states);
-                Vector3 last = boss.WorldCenter;
-
-                // While it shoots, the player is put above it, where it will be half a second later,
-                // and stomps.
-                fixture.FramesUntil(() =>
+                Stomp(boss, () =>
                 {
-                    string state = State(boss);
-                    Record(states, state);
-                    Vector3 ahead = boss.WorldCenter + (boss.WorldCenter - last) * 11;
-                    last = boss.WorldCenter;
-                    if (state == "StateAttack01" && Player.isOnGround())
-                    {
-                        Player.world = ahead - Player.collisionBox.center + new Vector3(0, -400, 0);
-                    }
-                    fixture.Hold(state == "StateAttack01" && !Player.isOnGround() ? new[] { Keys.Down } : new Keys[0]);
+                    Record(states, State(boss));
                     return Game.level.isLevelComplete();
-                }, 40, Step);
-                fixture.Hold();
+                });
                 // The second stomp is followed by its ground slam, which breaks the fruit ground.
                 InOrder(states, "StateVersusScreen", "StateShowing", "StateIdle", "StateAttack01", "StateRetreat", "StateAttack01", "StateRetreat",
                     "StateAttack03", "StateAttack01", "StateDead");
@@ -216,7 +243,7 @@ namespace Oozi.Tests
         }
 
         [Fact]
-        public void ThePlayerKilledByABossFailsTheLevelAndTheNextKeyRestartsTheFightFromTheVersusScreen()
+        public void ThePlayerKilledByABossFailsTheLevelAndTheNextKeyStartsTheFightOver()
         {
             fixture.Run(() =>
             {
@@ -224,25 +251,33 @@ namespace Oozi.Tests
                 Enemy boss = Load("Level_0406", states);
                 Vector3 start = Player.world;
 
+                // A stomp while it shoots takes one of its health icons.
+                Stomp(boss, () => Cycle(boss) == 1);
+                Assert.Equal(2, Health()[0]);
+
                 // Standing between the fruit-ground platforms, the player is hit by the shots aimed
                 // at it until it dies: a boss level fails at once (no respawn) and shows its own
                 // banner.
-                fixture.Hold(Keys.Right);
-                fixture.FramesUntil(() => Player.world.X > 950, 3, Step);
+                fixture.FramesUntil(() => Player.isOnGround(), 2, Step);
+                fixture.Hold(Player.world.X < 950 ? Keys.Right : Keys.Left);
+                fixture.FramesUntil(() => Math.Abs(Player.world.X - 950) < 50, 3, Step);
                 fixture.Hold();
                 fixture.FramesUntil(() => Player.die, 30, Step);
                 Assert.True(Game.level.levelFailed);
                 Assert.Equal("ChooseNextState", Game.level.levelFailedMachine.CurrentState.GetType().Name);
                 Assert.True(Player.DisableInput);
 
-                // A key, once the banner is up, restarts: the fight starts over at the versus screen
-                // with the player back at the start, and the boss attacks again.
+                // A key, once the banner is up, starts the fight over at the versus screen, with
+                // the boss's health whole and the player back at the start, and the boss attacks
+                // again.
                 fixture.FramesUntil(() =>
                 {
                     fixture.Tap(Keys.Enter);
                     return State(boss) == "StateVersusScreen";
                 }, 10, Step);
                 fixture.FramesUntil(() => State(boss) == "StateAttack01", 15, Step);
+                Assert.Equal(0, Cycle(boss));
+                Assert.DoesNotContain(2, Health());
                 Assert.False(Game.level.levelFailed);
                 Assert.False(Player.die || Player.dead);
                 Assert.Equal(start, Player.world);
