@@ -63,6 +63,7 @@ namespace Oozi
             timeOffset = Utils.findFloatValue(script, "TIME_OFFSET", 0f);
 
             reset();
+            level.collisionManager.addCollision(this);
         }
 
         public override void UpdateForMachine()
