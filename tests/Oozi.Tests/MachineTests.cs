@@ -289,8 +289,8 @@ namespace Oozi.Tests
                 Load("Level_0403");
 
                 // Left face of the pillar: the player hangs left of the claw facing it, and
-                // pushing away from the pillar and jumping throws him off to the left.
-                Catch(20, new Vector3(-52, 9, 0), Direction.Left);
+                // pushing away from the pillar and jumping throws him off to the left, well away.
+                float hangX = Catch(20, new Vector3(-52, 9, 0), Direction.Left).world.X - 52;
                 Assert.Equal(Direction.Right, Player.direction);
                 fixture.Hold(Keys.Left);
                 fixture.Frame(Step);
@@ -298,6 +298,7 @@ namespace Oozi.Tests
                 Until(() => Player.currentState == Player.jumpState, 1);
                 Assert.True(Player.velocity.X < 0 && Player.velocity.Y < 0);
                 Assert.Equal(Direction.Left, Player.direction);
+                Until(() => Player.world.X < hangX - 200, 0.5f);
 
                 // The right face mirrors it.
                 Catch(21, new Vector3(52, 10, 0), Direction.Right);
