@@ -75,7 +75,7 @@ namespace Oozi
 
         public override void LoadContentForMachine()
         {
-            idle = loadAnimation("idle");
+            idle = loadAnimation("Idle");
 
             groundTime = 2.5f;
             topTime = 2.5f;
