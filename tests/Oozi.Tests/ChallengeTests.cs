@@ -271,6 +271,78 @@ namespace Oozi.Tests
         }
 
         [Fact]
+        public void FeedingTheEaterWinsItsChallengeAndOnlyMovingPlatformsMayBeStoodOn()
+        {
+            fixture.Run(() =>
+            {
+                // The fruit from the plant, carried (action key) and thrown (jump key with right
+                // held) to the eater, feeds it; left alone, the eater goes hungry until the time
+                // runs out.
+                Load("Ep04_Ch_04");
+                MachineEat eater = Level.machineLayer.machines.OfType<MachineEat>().Single();
+                MachineFruit fruit = Level.machineLayer.machines.OfType<MachineFruit>().Single();
+                fixture.Hold(Keys.Right);
+                fixture.FramesUntil(() => Player.world.X >= 750, 3, Step);
+                fixture.Hold();
+                fixture.FramesUntil(() => fruit.stage == MachineCarriedItem.Stage.Ground && Player.isIdling(), 3, Step);
+                fixture.Tap(Keys.E);
+                Assert.Same(fruit, Player.carriedItem);
+                // (the pick-up plays out before the carrying poses take input)
+                for (float time = 0; time < 0.6f; time += Step)
+                {
+                    fixture.Frame(Step);
+                }
+                fixture.Hold(Keys.Right);
+                fixture.FramesUntil(() => Player.world.X >= 900, 3, Step);
+                fixture.Hold();
+                fixture.FramesUntil(() => Player.isIdling(), 1, Step);
+                fixture.Hold(Keys.Right, Keys.Space);
+                fixture.FramesUntil(() => Player.currentState == Player.playerThrow, 1, Step);
+                fixture.Hold();
+                Won(5);
+                Assert.True(eater.IsFed());
+
+                Load("Ep04_Ch_04");
+                eater = Level.machineLayer.machines.OfType<MachineEat>().Single();
+                Lost(16);
+                Assert.False(eater.IsFed());
+
+                // The player starts on a bubble platform; hopping on from bubble to bubble until
+                // the time limit wins, the floor under a hidden bubble fails.
+                Load("Ep04_BONUS_03");
+                float target = 0;
+                bool airborne = true;
+                fixture.FramesUntil(() =>
+                {
+                    // Once settled on a bubble, a jump to the middle of the next one.
+                    if (!Player.isOnGround())
+                    {
+                        airborne = true;
+                        Keys steer = Player.world.X < target - 150 ? Keys.Right : Keys.None;
+                        fixture.Hold(Player.isJumping() ? new[] { steer, Keys.Space } : new[] { steer });
+                    }
+                    else if (airborne && Player.isIdling())
+                    {
+                        airborne = false;
+                        target = 250 + 300 * (int)Math.Round((Player.world.X - 200) / 300 + 1);
+                        fixture.Hold(Keys.Space);
+                    }
+                    else
+                    {
+                        fixture.Hold();
+                    }
+                    return Level.isCompleted();
+                }, 10, Step);
+                Assert.Equal(Level.getLevelDefinition().timeLimit, Level.playingTime, 0);
+                Won(1);
+                Load("Ep04_BONUS_03");
+                Lost(3);
+                Assert.InRange(Player.world.Y, 1400, 1500);
+                Assert.False(Player.die);
+            });
+        }
+
+        [Fact]
         public void AChallengeWonFromTheChoiceIsStoredAndAFailedOneRestartsOrQuitsToTheChoice()
         {
             fixture.Run(() =>
