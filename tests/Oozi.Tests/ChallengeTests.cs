@@ -191,15 +191,18 @@ namespace Oozi.Tests
                 Load("Ch_Level_09");
                 Stomp(Level.enemyLayer.enemies[0]);
                 Lost(1);
+                Assert.False(Player.die);
 
                 Load("Ch_Level_14");
                 fixture.Hold(Keys.Left);
                 Lost(3);
                 Assert.Equal(1, Level.starsCollected);
+                Assert.False(Player.die);
 
                 Load("Ep03_Ch_05");
                 fixture.Tap(Keys.Space);
                 Lost(1);
+                Assert.False(Player.die);
 
                 Load("Ep03_Ch_05");
                 fixture.Hold(Keys.Right);

@@ -200,23 +200,5 @@ namespace Oozi.Tests
             fixture.Press(Keys.Down, Keys.Enter);
             fixture.At("NewGameState");
         }
-
-        /// <summary>
-        /// The requested level's load reaches its loading screen, where the check runs. The test
-        /// ends the load there (a level without a map would leave the game loading) and goes back
-        /// to the main menu.
-        /// </summary>
-        void LoadingScreen(string level, System.Action check = null)
-        {
-            TheGame game = fixture.Game;
-            fixture.FramesUntil(() => game.gameScreenLoading.Visible, 10);
-            Assert.True(game.IsLoading);
-            Assert.Equal(game.FindLevelIndex(level), game.LevelIndex);
-            check?.Invoke();
-            game.gameScreenLoading.Enabled = game.gameScreenLoading.Visible = false;
-            game.IsLoading = false;
-            game.ReturnToMainMenu();
-            fixture.Frame();
-        }
     }
 }
