@@ -15,24 +15,11 @@ namespace Oozi.Tests
     /// player's death in a fight.
     /// </summary>
     [Collection("game")]
-    public class BossTests
+    public class BossTests : GameTest
     {
-        const float Step = GameFixture.Step;
-        readonly GameFixture fixture;
-
         public BossTests(GameFixture fixture)
+            : base(fixture)
         {
-            this.fixture = fixture;
-        }
-
-        TheGame Game
-        {
-            get { return fixture.Game; }
-        }
-
-        Player Player
-        {
-            get { return fixture.Game.level.player; }
         }
 
         static object Field(object owner, string name)

@@ -13,29 +13,16 @@ namespace Oozi.Tests
     /// stored, the failed screen and the pause menu over a challenge.
     /// </summary>
     [Collection("game")]
-    public class ChallengeTests
+    public class ChallengeTests : GameTest
     {
-        const float Step = GameFixture.Step;
-        readonly GameFixture fixture;
-
         public ChallengeTests(GameFixture fixture)
+            : base(fixture)
         {
-            this.fixture = fixture;
-        }
-
-        TheGame Game
-        {
-            get { return fixture.Game; }
         }
 
         Level Level
         {
             get { return fixture.Game.level; }
-        }
-
-        Player Player
-        {
-            get { return fixture.Game.level.player; }
         }
 
         void Load(string name)

@@ -11,24 +11,11 @@ namespace Oozi.Tests
     /// from the player's side with the game's keys, in the game's largest frames.
     /// </summary>
     [Collection("game")]
-    public class EnemyTests
+    public class EnemyTests : GameTest
     {
-        const float Step = GameFixture.Step;
-        readonly GameFixture fixture;
-
         public EnemyTests(GameFixture fixture)
+            : base(fixture)
         {
-            this.fixture = fixture;
-        }
-
-        TheGame Game
-        {
-            get { return fixture.Game; }
-        }
-
-        Player Player
-        {
-            get { return fixture.Game.level.player; }
         }
 
         Enemy Placed(int definitionId)

@@ -17,13 +17,11 @@ namespace Oozi.Tests
     /// game's own use of them.
     /// </summary>
     [Collection("game")]
-    public class EngineTests
+    public class EngineTests : GameTest
     {
-        readonly GameFixture fixture;
-
         public EngineTests(GameFixture fixture)
+            : base(fixture)
         {
-            this.fixture = fixture;
         }
 
         [Fact]

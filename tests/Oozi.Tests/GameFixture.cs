@@ -247,6 +247,30 @@ namespace Oozi.Tests
         }
     }
 
+    /// <summary>
+    /// A test class of the game collection: the fixture, its game and the player of its level.
+    /// </summary>
+    public abstract class GameTest
+    {
+        protected const float Step = GameFixture.Step;
+        protected readonly GameFixture fixture;
+
+        protected GameTest(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        protected TheGame Game
+        {
+            get { return fixture.Game; }
+        }
+
+        protected Player Player
+        {
+            get { return fixture.Game.level.player; }
+        }
+    }
+
     [CollectionDefinition("game")]
     public class GameCollection : ICollectionFixture<GameFixture>
     {

@@ -11,24 +11,11 @@ namespace Oozi.Tests
     /// and played with the game's keys, in the game's largest frames.
     /// </summary>
     [Collection("game")]
-    public class LevelTests
+    public class LevelTests : GameTest
     {
-        const float Step = GameFixture.Step;
-        readonly GameFixture fixture;
-
         public LevelTests(GameFixture fixture)
+            : base(fixture)
         {
-            this.fixture = fixture;
-        }
-
-        TheGame Game
-        {
-            get { return fixture.Game; }
-        }
-
-        Player Player
-        {
-            get { return fixture.Game.level.player; }
         }
 
         void Load(bool arcade = false)

@@ -12,24 +12,11 @@ namespace Oozi.Tests
     /// and played with the game's keys (Space jumps, E is the action key).
     /// </summary>
     [Collection("game")]
-    public class MachineTests
+    public class MachineTests : GameTest
     {
-        const float Step = GameFixture.Step;
-        readonly GameFixture fixture;
-
         public MachineTests(GameFixture fixture)
+            : base(fixture)
         {
-            this.fixture = fixture;
-        }
-
-        TheGame Game
-        {
-            get { return fixture.Game; }
-        }
-
-        Player Player
-        {
-            get { return fixture.Game.level.player; }
         }
 
         Machine Machine(int id)

@@ -12,24 +12,11 @@ namespace Oozi.Tests
     /// what they try.
     /// </summary>
     [Collection("game")]
-    public class RegionTests
+    public class RegionTests : GameTest
     {
-        const float Step = GameFixture.Step;
-        readonly GameFixture fixture;
-
         public RegionTests(GameFixture fixture)
+            : base(fixture)
         {
-            this.fixture = fixture;
-        }
-
-        TheGame Game
-        {
-            get { return fixture.Game; }
-        }
-
-        Player Player
-        {
-            get { return fixture.Game.level.player; }
         }
 
         /// <summary>

@@ -17,22 +17,15 @@ namespace Oozi.Tests
     /// OpenAL's null output, and the start straight into a level from Content/localDev.conf.
     /// </summary>
     [Collection("game")]
-    public class SoundTests
+    public class SoundTests : GameTest
     {
-        const float Step = GameFixture.Step;
         // The instances SoundEffect.Play has started (MonoGame's pool) and the effect each plays.
         static readonly FieldInfo started = typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool").GetField("_playingInstances", BindingFlags.Static | BindingFlags.NonPublic);
         static readonly FieldInfo effect = typeof(SoundEffectInstance).GetField("_effect", BindingFlags.Instance | BindingFlags.NonPublic);
-        readonly GameFixture fixture;
 
         public SoundTests(GameFixture fixture)
+            : base(fixture)
         {
-            this.fixture = fixture;
-        }
-
-        TheGame Game
-        {
-            get { return fixture.Game; }
         }
 
         [Fact]

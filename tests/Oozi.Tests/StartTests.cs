@@ -5,13 +5,11 @@ using Xunit;
 namespace Oozi.Tests
 {
     [Collection("game")]
-    public class StartTests
+    public class StartTests : GameTest
     {
-        readonly GameFixture fixture;
-
         public StartTests(GameFixture fixture)
+            : base(fixture)
         {
-            this.fixture = fixture;
         }
 
         [Fact]
@@ -50,7 +48,7 @@ namespace Oozi.Tests
                 Assert.True(game.GameState.IsEasy);
                 Assert.False(game.IsArcade);
                 fixture.Hold(Keys.Right);
-                fixture.FramesUntil(() => game.level.activedCheckPoint.id == 11, 15, GameFixture.Step);
+                fixture.FramesUntil(() => game.level.activedCheckPoint.id == 11, 15, Step);
                 fixture.Hold();
                 game.GameState.IsEasy = false;
             });
@@ -170,14 +168,14 @@ namespace Oozi.Tests
                 // The pause menu's first choice, restart, asks first (Left wraps to yes) and starts
                 // the level over.
                 fixture.Hold(Keys.Right);
-                fixture.FramesUntil(() => game.level.player.world.X > 1000, 5, GameFixture.Step);
+                fixture.FramesUntil(() => game.level.player.world.X > 1000, 5, Step);
                 fixture.Hold();
                 fixture.Press(Keys.Escape);
                 fixture.At("MainMenuState");
                 fixture.Press(Keys.Down, Keys.Enter);
                 fixture.At("ConfirmRestartState");
                 fixture.Press(Keys.Left, Keys.Enter);
-                fixture.FramesUntil(() => !game.IsPaused && game.level.player.isIdling() && game.level.player.isOnGround(), 10, GameFixture.Step);
+                fixture.FramesUntil(() => !game.IsPaused && game.level.player.isIdling() && game.level.player.isOnGround(), 10, Step);
                 Assert.Equal(new Microsoft.Xna.Framework.Vector3(200, 1500, 0), game.level.player.world);
 
                 // Its end stores the arcade result and the next key goes back to the arcade choice.
