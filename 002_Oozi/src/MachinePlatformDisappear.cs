@@ -100,6 +100,7 @@ internal class MachinePlatformDisappear : Machine, ISequence, Oozi.Model.IOnEnte
         isCollisionRemoved = false;
         timeHidden = 0f;
         timeOnBubble = 0f;
+        animation = idle;
         animationTime = 5f;
     }
 }

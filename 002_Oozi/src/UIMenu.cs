@@ -719,9 +719,11 @@ namespace Oozi
 
                 // Main menu only. Without a controller the machine is not shifted here and stays
                 // in whatever state StateMachineComponent starts in. The pause menu always starts
-                // Inactive until it is opened.
+                // Inactive until it is opened. A main menu built after a level frees the mouse
+                // that play pinned, as opening the pause menu does.
                 if (!isPauseMenu)
                 {
+                    InputModule.Get.MouseControl.PinMouse = false;
                     if (InputModule.Get.MainController != null)
                         Shift(typeof (MenuStateMachineComponent.WaitForMenuReadyState));
                 }

@@ -75,18 +75,23 @@ namespace Oozi.Tests
         {
             fixture.Run(() =>
             {
-                Load("Ch_Level_01");
+                // Ep01_BONUS_02's time goal is its time limit less 30 s: with the whole limit
+                // left for it, all three goals are met.
+                Load("Ep01_BONUS_02");
                 Assert.Equal(1, Level.WorldNumber);
                 Assert.NotNull(Level.uiTimer);
+                int challenge = Level.challengeLevel;
+                Game.GameState.ChallengeStarsObtained[challenge] = 0;
                 fixture.Hold(Keys.Right);
                 fixture.FramesUntil(() => Level.isCompleted(), 10, Step);
                 Assert.Equal(Level.layerStar.stars.Count, Level.starsCollected);
                 Assert.Equal("8/8", Level.additionalUI.text.Text.ToString());
                 Won(1);
+                Assert.Equal(7, Game.GameState.ChallengeStarsObtained[challenge]);
 
                 Load("Ep04_Ch_01");
                 Assert.Equal(4, Level.WorldNumber);
-                Lost(12);
+                Lost(42);
                 Assert.InRange(Level.playingTime, Level.getLevelDefinition().timeLimit, Level.getLevelDefinition().timeLimit + 1);
                 Assert.Equal(0, Level.starsCollected);
             });
@@ -142,6 +147,12 @@ namespace Oozi.Tests
                 Assert.Equal(2, Level.WorldNumber);
                 Stomp(Level.enemyLayer.enemies.Take(35).ToArray());
                 Assert.Equal("35/35", Level.additionalUI.text.Text.ToString());
+                Won(1);
+
+                // Ep02_BONUS_04 is won when all its enemies are dead, and its counter counts to 18.
+                Load("Ep02_BONUS_04");
+                Stomp(Level.enemyLayer.enemies.ToArray());
+                Assert.Equal("18/18", Level.additionalUI.text.Text.ToString());
                 Won(1);
 
                 // Standing still, the player is hit twice.
@@ -297,9 +308,19 @@ namespace Oozi.Tests
                 Lost(16);
                 Assert.False(eater.IsFed());
 
-                // The player starts on a bubble platform; hopping on from bubble to bubble until
-                // the time limit wins, the floor under a hidden bubble fails.
+                // The player starts on a bubble platform: the floor under a hidden bubble fails.
+                // The failed screen's restart (its first button) puts him back on the bubble, shown
+                // again; hopping on from bubble to bubble until the time limit wins.
                 Load("Ep04_BONUS_03");
+                Lost(3);
+                Assert.InRange(Player.world.Y, 1400, 1500);
+                Assert.False(Player.die);
+                for (int i = 0; i < 60; i++)
+                {
+                    fixture.Frame(Step);
+                }
+                fixture.Press(Keys.Down, Keys.Enter);
+                fixture.FramesUntil(() => !Level.levelFailed && Level.playingTime > 0 && Player.isIdling() && Player.isOnGround(), 10, Step);
                 float target = 0;
                 bool airborne = true;
                 fixture.FramesUntil(() =>
@@ -325,10 +346,6 @@ namespace Oozi.Tests
                 }, 10, Step);
                 Assert.Equal(Level.getLevelDefinition().timeLimit, Level.playingTime, 0);
                 Won(1);
-                Load("Ep04_BONUS_03");
-                Lost(3);
-                Assert.InRange(Player.world.Y, 1400, 1500);
-                Assert.False(Player.die);
             });
         }
 
@@ -341,6 +358,7 @@ namespace Oozi.Tests
                 GameState state = Game.GameState;
                 state.ArcadeLevelsUnlocked = Math.Max(1, state.ArcadeLevelsUnlocked);
                 state.ChallengesUnlocked[0] = true;
+                state.ChallengesUnlocked[1] = true;
                 state.ChallengesCompleted[0] = false;
                 state.ChallengesScores[0] = 0;
                 fixture.Press(Keys.Down, Keys.Enter);
@@ -360,19 +378,24 @@ namespace Oozi.Tests
                 Assert.True(saved.ChallengesCompleted[0]);
                 Assert.Equal(score, saved.ChallengesScores[0]);
 
-                // The choice opens on the challenge just played. Its time runs out; the failed
-                // screen's restart (the first button) starts it over, its quit (the second) goes
-                // back to the choice.
+                // Back at the choice the mouse is free again (play pins it at the window's centre)
+                // and the keys move the selection from the challenge just played: Down starts the
+                // second, Ch_Level_03.
                 fixture.At("LevelChoiceState");
-                fixture.Press(Keys.Enter);
+                Assert.False(IndieEngine.InputModule.Get.MouseControl.PinMouse);
+                fixture.Press(Keys.Down, Keys.Enter);
                 fixture.Play();
-                Assert.Equal("Ch_Level_01", Level.levelName);
+                Assert.Equal("Ch_Level_03", Level.levelName);
+
+                // Ch_Level_01's time runs out; the failed screen's restart (the first button)
+                // starts it over, its quit (the second) goes back to the choice.
+                Load("Ch_Level_01");
                 for (int button = 1; button <= 2; button++)
                 {
                     fixture.Hold(Keys.Right);
                     fixture.FramesUntil(() => Level.starsCollected > 0, 2, Step);
                     fixture.Hold();
-                    Lost(12);
+                    Lost(42);
                     for (int i = 0; i < 60; i++)
                     {
                         fixture.Frame(Step);
