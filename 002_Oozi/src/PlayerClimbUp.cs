@@ -64,6 +64,10 @@ namespace Oozi
 				player.fallState.execute(state);
 			} else if (isClimbUp()) {
 				player.handleLadderMoving();
+				if (player.world.Y < player.getLadderRegion().world.Y) {
+					player.world = new Vector3(player.world.X, player.getLadderRegion().world.Y - player.collisionBox.boundingBox.Min.Y, 0);
+					player.velocity = Vector2.Zero;
+				}
 			} else if (isClimbDown()) {
 				player.climbDownState.execute(state);
 			} else if (isClimbJump()) {

@@ -112,9 +112,15 @@ namespace Oozi.Tests
                 y = Player.world.Y;
                 fixture.Hold(Keys.Down);
                 fixture.FramesUntil(() => Player.isClimbDown() && Player.world.Y > y + 20, 1, Step);
-                // Up to the top, then sideways and jump: off onto the block (top 1000).
+                // Up to the top (the box's top on the vine's, 900), where holding Up keeps the player;
+                // then sideways and jump: off onto the block (top 1000).
                 fixture.Hold(Keys.Up);
-                fixture.FramesUntil(() => Player.world.Y < 850, 3, Step);
+                fixture.FramesUntil(() => Player.world.Y < 900, 3, Step);
+                for (int i = 0; i < 10; i++)
+                {
+                    fixture.Frame(Step);
+                    Assert.True(Player.isClimbUp() && Player.world.Y == 875);
+                }
                 fixture.Hold(Keys.Right);
                 fixture.FramesUntil(() => Player.currentState == Player.climbJumpState, 1, Step);
                 fixture.Hold(Keys.Right, Keys.Space);
