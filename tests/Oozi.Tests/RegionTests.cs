@@ -160,15 +160,17 @@ namespace Oozi.Tests
             fixture.Run(() =>
             {
                 fixture.Load("Level_0104");
-                // The spawn region (5600..5700) sends Enemy_01 left every 4 s while the player is
-                // within 5000 of it.
+                // The spawn region (5600..5700) sends a hedgehog left every 4 s while the player is
+                // within 5000 of it; the remove region over the pit takes it, which frees its place
+                // in the spawn region's pool.
                 Place(1000);
                 Assert.DoesNotContain(Game.level.enemyLayer.loop, e => !e.dead);
                 fixture.FramesUntil(() => Game.level.enemyLayer.loop.Exists(e => !e.dead), 5, Step);
                 Enemy spawned = Game.level.enemyLayer.loop.Find(e => !e.dead);
-                Assert.IsType<EnemyMoveHitStomp>(spawned);
+                Assert.IsType<EnemyRolling>(spawned);
                 Assert.InRange(spawned.world.X, 5500, 5700);
-                fixture.FramesUntil(() => spawned.world.X < 5400, 5, Step);
+                fixture.FramesUntil(() => spawned.dead, 10, Step);
+                Assert.InRange(spawned.world.X, 4700, 5000);
 
                 // The machine layer's spawn region (8300..8400) spawns while it is on screen.
                 Place(8000);
