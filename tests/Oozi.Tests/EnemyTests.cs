@@ -182,6 +182,26 @@ namespace Oozi.Tests
         }
 
         [Fact]
+        public void ScatterShootersLobTheirFourBulletsUp()
+        {
+            fixture.Run(() =>
+            {
+                fixture.Load("Level_0202");
+                // W2_FireMonster_03 and W2_RockMonster_04 (EnemyScatterShoot) let their pooled
+                // machine bullets go 1.8 s into their fire animation, up in a fan.
+                foreach (int definitionId in new[] { 690, 696 })
+                {
+                    Enemy shooter = Placed(definitionId);
+                    MachineBullet[] fan = Game.level.machineLayer.machines.OfType<MachineBullet>().Where(b => b.gameObject.id == -(10000 + shooter.id)).ToArray();
+                    Assert.Equal(4, fan.Length);
+                    StandAt(shooter.world.X - 600);
+                    fixture.FramesUntil(() => fan.All(b => !b.dead), 7, Step);
+                    fixture.FramesUntil(() => fan.All(b => b.world.Y < shooter.world.Y - 100), 1, Step);
+                }
+            });
+        }
+
+        [Fact]
         public void AStompedSplitterLetsOutTwoSmallOnesThatWalkApart()
         {
             fixture.Run(() =>
