@@ -178,6 +178,17 @@ namespace Oozi.Tests
                 Assert.True(shot.world.X < x);
                 Assert.True(shot.dead);
                 Assert.False(robot.die);
+
+                // W3_BiohazardMonster_04 (EnemyShootEnemy), under its shelf, aims its bullet at a
+                // player below it.
+                Enemy aimer = Placed(701);
+                fixture.FramesUntil(() => !Player.isProtected(), 3, Step);
+                Player.health = 20;
+                StandAt(aimer.world.X + 100);
+                fixture.FramesUntil(() => (shot = Game.level.enemyLayer.loop.OfType<EnemyBullet>().FirstOrDefault(b => b.gameObject.definitionId == 1255 && !b.dead)) != null, 2, Step);
+                fixture.FramesUntil(() => shot.dead, 2, Step);
+                Assert.True(shot.world.Y > Player.world.Y - 100);
+                fixture.FramesUntil(() => Player.health < 20, 1, Step);
             });
         }
 
