@@ -106,6 +106,28 @@ namespace Oozi.Tests
             });
         }
 
+        [Fact]
+        public void ARockUpDropsItsStoneOnAPlayerWhoStompsUnderIt()
+        {
+            fixture.Run(() =>
+            {
+                // The rock-up makes its stone while the map loads; the global gravity has its
+                // starting value there, as on a session's first level, until the player's conf
+                // is read.
+                Configuration.FORCE_GRAVITY = 0.5f;
+                fixture.Load("Level_0203");
+                EnemyStoneBullet stone = Game.level.enemyLayer.loop.OfType<EnemyStoneBullet>().Single();
+                Stand(Machine(31).world.X);
+                fixture.Hold(Keys.Space);
+                Wait(0.2f);
+                fixture.Hold(Keys.Down);
+                Until(() => Player.isOnGround(), 2);
+                fixture.Hold();
+                Until(() => Player.health < 20, 1);
+                Until(() => stone.stage == 2, 1);
+            });
+        }
+
         /// <summary>
         /// Picks up (action key) the item lying on the floor under the player once he stands.
         /// </summary>
