@@ -178,6 +178,37 @@ namespace Oozi.Tests
                 Assert.True(shot.world.X < x);
                 Assert.True(shot.dead);
                 Assert.False(robot.die);
+
+                // W3_BiohazardMonster_04 (EnemyShootEnemy), under its shelf, aims its bullet at a
+                // player below it.
+                Enemy aimer = Placed(701);
+                fixture.FramesUntil(() => !Player.isProtected(), 3, Step);
+                Player.health = 20;
+                StandAt(aimer.world.X + 100);
+                fixture.FramesUntil(() => (shot = Game.level.enemyLayer.loop.OfType<EnemyBullet>().FirstOrDefault(b => b.gameObject.definitionId == 1255 && !b.dead)) != null, 2, Step);
+                fixture.FramesUntil(() => shot.dead, 2, Step);
+                Assert.True(shot.world.Y > Player.world.Y - 100);
+                fixture.FramesUntil(() => Player.health < 20, 1, Step);
+            });
+        }
+
+        [Fact]
+        public void ScatterShootersLobTheirFourBulletsUp()
+        {
+            fixture.Run(() =>
+            {
+                fixture.Load("Level_0202");
+                // W2_FireMonster_03 and W2_RockMonster_04 (EnemyScatterShoot) let their pooled
+                // machine bullets go 1.8 s into their fire animation, up in a fan.
+                foreach (int definitionId in new[] { 690, 696 })
+                {
+                    Enemy shooter = Placed(definitionId);
+                    MachineBullet[] fan = Game.level.machineLayer.machines.OfType<MachineBullet>().Where(b => b.gameObject.id == -(10000 + shooter.id)).ToArray();
+                    Assert.Equal(4, fan.Length);
+                    StandAt(shooter.world.X - 600);
+                    fixture.FramesUntil(() => fan.All(b => !b.dead), 7, Step);
+                    fixture.FramesUntil(() => fan.All(b => b.world.Y < shooter.world.Y - 100), 1, Step);
+                }
             });
         }
 
