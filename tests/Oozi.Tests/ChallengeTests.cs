@@ -315,11 +315,7 @@ namespace Oozi.Tests
                 Lost(3);
                 Assert.InRange(Player.world.Y, 1400, 1500);
                 Assert.False(Player.die);
-                for (int i = 0; i < 60; i++)
-                {
-                    fixture.Frame(Step);
-                }
-                fixture.Press(Keys.Down, Keys.Enter);
+                fixture.ChooseOnFailedScreen(1);
                 fixture.FramesUntil(() => !Level.levelFailed && Level.playingTime > 0 && Player.isIdling() && Player.isOnGround(), 10, Step);
                 float target = 0;
                 bool airborne = true;
@@ -396,15 +392,7 @@ namespace Oozi.Tests
                     fixture.FramesUntil(() => Level.starsCollected > 0, 2, Step);
                     fixture.Hold();
                     Lost(42);
-                    for (int i = 0; i < 60; i++)
-                    {
-                        fixture.Frame(Step);
-                    }
-                    for (int i = 0; i < button; i++)
-                    {
-                        fixture.Tap(Keys.Down);
-                    }
-                    fixture.Tap(Keys.Enter);
+                    fixture.ChooseOnFailedScreen(button);
                     if (button == 1)
                     {
                         fixture.FramesUntil(() => !Level.levelFailed && !Player.dead && Player.isIdling() && Player.isOnGround(), 10, Step);

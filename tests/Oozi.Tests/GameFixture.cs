@@ -168,6 +168,23 @@ namespace Oozi.Tests
         }
 
         /// <summary>
+        /// Waits for the level-failed screen's buttons to show, then chooses one with the keys:
+        /// Down once per place (1: restart, 2: quit), then Enter.
+        /// </summary>
+        public void ChooseOnFailedScreen(int button)
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                Frame(Step);
+            }
+            for (int i = 0; i < button; i++)
+            {
+                Tap(Keys.Down);
+            }
+            Tap(Keys.Enter);
+        }
+
+        /// <summary>
         /// Runs a story map of the base layouts from its start to its level-complete screen with the
         /// game's keys, collecting the secret stars on the way: Level_0101's map (world 1) or a
         /// world's base map (Level_0201, Level_0301, Level_0401).

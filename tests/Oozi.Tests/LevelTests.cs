@@ -201,12 +201,7 @@ namespace Oozi.Tests
                 Assert.True(Player.DisableInput);
 
                 // The restart button (the first) once the banner has gone and the buttons are up.
-                for (int i = 0; i < 60; i++)
-                {
-                    fixture.Frame(Step);
-                }
-                fixture.Tap(Keys.Down);
-                fixture.Tap(Keys.Enter);
+                fixture.ChooseOnFailedScreen(1);
                 fixture.FramesUntil(() => !Game.level.levelFailed && Player.isIdling() && Player.isOnGround(), 10, Step);
                 Assert.Equal("InactiveState", Game.level.levelFailedMachine.CurrentState.GetType().Name);
                 Assert.Equal(new Vector3(200, 1500, 0), Player.world);
