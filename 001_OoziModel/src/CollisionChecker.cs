@@ -184,6 +184,11 @@ namespace Oozi.Model
                     {
                         poprostuKolizja = true;
                     }
+                    else
+                    {
+                        poprostuKolizja = false;
+                        break;
+                    }
                     // No current or swept overlap on this axis, so the shapes are apart and later
                     // axes need not be checked.
                     if (!czyKolizji && !poprostuKolizja)
@@ -289,6 +294,11 @@ namespace Oozi.Model
                     if (wielkoscPenetracji < 0)
                     {
                         poprostuKolizja = true;
+                    }
+                    else
+                    {
+                        poprostuKolizja = false;
+                        break;
                     }
                     if (!czyKolizji && !poprostuKolizja)
                     {
