@@ -135,7 +135,7 @@ namespace Oozi.Model
                     // The timer resets even when no pool slot is free and nothing spawns.
                     this.time = 0;
 
-                    if (this.speedSequence == null)
+                    if (this.speedSequence == null || this.spawnsStars)
                     {
                         this.spawnEnemy(this.level);
                     }
