@@ -349,8 +349,8 @@ namespace Oozi.Model
         }
 
         /// <summary>
-        /// Keeps the points as given, with no shift to local space. The four-slot array is too
-        /// small for more than four points, and CopyTo throws then.
+        /// Keeps the points as given, with no shift to local space. Two points get a four-slot
+        /// array; otherwise the array has one slot per given point.
         /// </summary>
         public static void changeCollisionBox(IRegion region, Vector3[] points)
         {
@@ -358,7 +358,7 @@ namespace Oozi.Model
             {
                 region.collisionBox = new CollisionBox();
             }
-            region.collisionBox.points = new Vector3[4];
+            region.collisionBox.points = new Vector3[points.Count() == 2 ? 4 : points.Length];
             if (points.Count() == 2)
             {
                 region.collisionBox.points[0] = points[0];
