@@ -40,8 +40,7 @@ namespace Oozi
 
             Microsoft.Xna.Framework.Point location = locateBox(itemBox.Min);
 
-            // The item is always listed in the cell of its min corner, even when the containment
-            // check below matches neither case.
+            // The item is always listed in the cell of its min corner first.
             add(location, item);
 
             //sprawdzenie czy przedmiot zawiera sie tylko w jednym sektorze  
@@ -50,6 +49,7 @@ namespace Oozi
                 case ContainmentType.Contains:  //o ile zawiera sie w jednym sektorze to dopisac go tylko
                     break;
 
+                case ContainmentType.Disjoint:
                 case ContainmentType.Intersects: //jezeli rozkłada się na kilka sektorów to obługa przedmiotu nastepuje poprzez obsluge kilku przedmiotow
                     Microsoft.Xna.Framework.Point pointMax = locateBox(itemBox.Max);
 
@@ -187,6 +187,7 @@ namespace Oozi
                     }
                     break;
 
+                case ContainmentType.Disjoint:
                 case ContainmentType.Intersects:
                     Microsoft.Xna.Framework.Point pointMax = locateBox(itemBox.Max);
 
@@ -230,6 +231,7 @@ namespace Oozi
                     }
                     break;
 
+                case ContainmentType.Disjoint:
                 case ContainmentType.Intersects: //jezeli rozkłada sie na kilka sektorów to wykonujemy usuwanie dla kilka obiektów rozciągających sie na kilka sektorów
                     Microsoft.Xna.Framework.Point pointMax = locateBox(itemBox.Max);
 
