@@ -143,6 +143,9 @@ namespace Oozi
 
             foreach (IRegion region in this.boxMapCollision.findItems(przedmiot))
             {
+                if (region.dead)
+                    continue;
+
                 Vector3 tymczasowyWektorPozycjiPoPrzesunieciu = przedmiot.world - region.world;
                 BoundingBox tymczasowyBoundingBoxDlaPrzedmiotu = Utils.moveBoundingBox(przedmiot.collisionBox.boundingBox, tymczasowyWektorPozycjiPoPrzesunieciu);
 
