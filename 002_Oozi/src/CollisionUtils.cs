@@ -15,7 +15,7 @@ namespace Oozi
         public static ResultatKolizji sprawdzKolizje(IRegion obiektA, IRegion obiektB, Vector2 przesuniecieObiektuA)
         {
             ResultatKolizji wynikKolizji = new ResultatKolizji();
-            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, przesuniecieObiektuA).Intersects(obiektB.collisionBox.boundingBox))
+            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(przesuniecieObiektuA, 0)).Intersects(obiektB.collisionBox.boundingBox))
             {
                 // domyslnie sa kolizja
                 wynikKolizji.czyObrysBedzieWKolizjiPoPrzesunieciu = true;
@@ -90,7 +90,7 @@ namespace Oozi
 
 
 
-                        Vector2 d = Utils.convertToVector2(obiektA.collisionBox.center - obiektB.collisionBox.center);
+                        Vector2 d = Utils.convertToVector2(obiektA.world + obiektA.collisionBox.center - obiektB.world - obiektB.collisionBox.center);
                         // The axis is turned to point from B towards A, so the push-out vector
                         // moves A away from B and not deeper into it.
                         if (Vector2.Dot(d, wektorNajdluzszejKrzatki) < 0)
@@ -239,7 +239,7 @@ namespace Oozi
         {
             Vector2 wynikKolizji = przesuniecieObiektuA;
 
-            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, przesuniecieObiektuA).Intersects(obiektB.collisionBox.boundingBox))
+            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(przesuniecieObiektuA, 0)).Intersects(obiektB.collisionBox.boundingBox))
             {
                 // jezeli bedzie wchodzil w kolizje wez dane wektorowe objektu i podziel je na kolizje od prawej do lewej
                 Vector2 p = przesuniecieObiektuA / 2f;
@@ -253,7 +253,7 @@ namespace Oozi
                     if (Math.Abs(p.X) < 0.01f && Math.Abs(p.Y) < 0.01f)
                         break;
 
-                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, wynikKolizji).Intersects(obiektB.collisionBox.boundingBox))
+                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(wynikKolizji, 0)).Intersects(obiektB.collisionBox.boundingBox))
                         wynikKolizji -= p;
                     else
                     {
@@ -276,7 +276,7 @@ namespace Oozi
         {
             Vector2 wynikKolizji = przesuniecieObiektuA;
 
-            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, przesuniecieObiektuA).Intersects(obiektB.collisionBox.boundingBox))
+            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(przesuniecieObiektuA, 0)).Intersects(obiektB.collisionBox.boundingBox))
             {
                 // jezeli bedzie wchodzil w kolizje wez dane wektorowe objektu i podziel je na kolizje od prawej do lewej
                 float x = przesuniecieObiektuA.X / 2f;
@@ -288,7 +288,7 @@ namespace Oozi
                     if (Math.Abs(x) < 0.01f)
                         break;
 
-                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, wynikKolizji).Intersects(obiektB.collisionBox.boundingBox))
+                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(wynikKolizji, 0)).Intersects(obiektB.collisionBox.boundingBox))
                         wynikKolizji -= new Vector2(x, 0);
                     else
                     {
@@ -308,12 +308,12 @@ namespace Oozi
 
                     y /= 2f;
 
-                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, wynikKolizji).Intersects(obiektB.collisionBox.boundingBox))
+                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(wynikKolizji, 0)).Intersects(obiektB.collisionBox.boundingBox))
                         wynikKolizji -= new Vector2(0, y);
                     else
                     {
-                        // This branch subtracts the step just as the colliding branch does.
-                        wynikKolizji += -(new Vector2(0, y));
+                        // This branch adds the step, moving back toward the requested move.
+                        wynikKolizji += new Vector2(0, y);
                     }
                 }
                 y = wynikKolizji.Y;
