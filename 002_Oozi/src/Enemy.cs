@@ -629,7 +629,7 @@ namespace Oozi
                         // Every value is set as a float, so only float properties such as
                         // MOVE_SPEED, FORCE_GRAVITY or Scale can be tuned this way; a property of
                         // another type would fail on SetValue.
-                        systemProperty.SetValue(this, float.Parse(si), null);
+                        systemProperty.SetValue(this, float.Parse(si, System.Globalization.CultureInfo.InvariantCulture), null);
                     }
                 }
             }
