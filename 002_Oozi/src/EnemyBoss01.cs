@@ -439,6 +439,7 @@ namespace Oozi
 							if (bullet.dead) {
 								// send bullet
 								bullet.dead = false;
+								bullet.visible = true;
 								bullet.world = machine.enemy.realPosition + new Vector3(-180, 0, 0);
 								TheGame.Get.ParticleManager.TriggerParticle("w1BossAmmoShow", bullet.world + bullet.collisionBox.center);
 

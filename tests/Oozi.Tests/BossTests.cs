@@ -172,6 +172,8 @@ namespace Oozi.Tests
                 {
                     string state = State(boss);
                     Record(states, state);
+                    // A shot from a reused bullet shows like the first.
+                    Assert.DoesNotContain(Game.level.enemyLayer.enemies, e => e is EnemyBoss01.Bullet && !e.dead && !e.visible);
                     float x = Player.WorldCenter.X;
                     Vector3 hitPoint = (Vector3)Field(boss, "realPosition");
                     bool danger = Game.level.enemyLayer.enemies.Exists(e => e is EnemyBoss01.Bullet && !e.dead
