@@ -45,8 +45,8 @@ namespace Oozi
             onStompParticle = null;
             deathAnimation = stunStomp;
 
-            // Pool of five bullets built up front; each shot revives the first one in list order,
-            // so later ones are only spares.
+            // Pool of five bullets built up front, created dead; each shot revives the first dead
+            // one in list order, so later ones are only spares.
             for (var i = 0; i < 5; i++)
             {
                 var bullet = EnemyBullet.CreateBullet(level, gameObject, 1214);
@@ -84,10 +84,15 @@ namespace Oozi
                 {
                     bulletLaunched = true;
 
-                    // The break below means only the first bullet is launched each cycle, even if
-                    // it is still in flight from an earlier shot.
+                    // The break below means only the first idle bullet is launched each cycle;
+                    // bullets still in flight from an earlier shot are skipped.
                     foreach (var bullet in bullets)
                     {
+                        if (!bullet.dead)
+                        {
+                            continue;
+                        }
+
                         bullet.reset();
                        
                         bullet.dead = false;
