@@ -87,8 +87,6 @@ namespace Oozi
             sizeY = (int)levelsize.Y / boxSizeY + MaxTilesPerMapEntry;
 
             initMap();
-
-            isFirstDraw = true;
         }
 
         protected override void LoadContentLayer()
@@ -315,32 +313,16 @@ namespace Oozi
                             }
                         }
                         Vector3 NewTileWorld = tile.world;
-                        // When all tiles are drawn, positions are written only on the first draw.
-                        // Later draws refresh only texture coordinates and reuse the positions
-                        // already in tempVertices.
-                        if (!DrawAllTiles || isFirstDraw)
+                        // Positions are written on every draw, because tempVertices is shared
+                        // by all textures of the layer.
+                        if (tile.getTexture() - 1 == k)
                         {
-                            if (tile.getTexture() - 1 == k)
-                            {
-                                tempVertices[i++] = new VertexPositionTexture(t.vertex0.Position + NewTileWorld, t.vertex0.TextureCoordinate);
-                                tempVertices[i++] = new VertexPositionTexture(t.vertex1.Position + NewTileWorld, t.vertex1.TextureCoordinate);
-                                tempVertices[i++] = new VertexPositionTexture(t.vertex2.Position + NewTileWorld, t.vertex2.TextureCoordinate);
-                                tempVertices[i++] = new VertexPositionTexture(t.vertex3.Position + NewTileWorld, t.vertex3.TextureCoordinate);
-                                tempVertices[i++] = new VertexPositionTexture(t.vertex4.Position + NewTileWorld, t.vertex4.TextureCoordinate);
-                                tempVertices[i++] = new VertexPositionTexture(t.vertex5.Position + NewTileWorld, t.vertex5.TextureCoordinate);
-                            }
-                        }
-                        else
-                        {
-                            if (tile.getTexture() - 1 == k)
-                            {
-                                tempVertices[i++].TextureCoordinate = t.vertex0.TextureCoordinate;
-                                tempVertices[i++].TextureCoordinate = t.vertex1.TextureCoordinate;
-                                tempVertices[i++].TextureCoordinate = t.vertex2.TextureCoordinate;
-                                tempVertices[i++].TextureCoordinate = t.vertex3.TextureCoordinate;
-                                tempVertices[i++].TextureCoordinate = t.vertex4.TextureCoordinate;
-                                tempVertices[i++].TextureCoordinate = t.vertex5.TextureCoordinate;
-                            }
+                            tempVertices[i++] = new VertexPositionTexture(t.vertex0.Position + NewTileWorld, t.vertex0.TextureCoordinate);
+                            tempVertices[i++] = new VertexPositionTexture(t.vertex1.Position + NewTileWorld, t.vertex1.TextureCoordinate);
+                            tempVertices[i++] = new VertexPositionTexture(t.vertex2.Position + NewTileWorld, t.vertex2.TextureCoordinate);
+                            tempVertices[i++] = new VertexPositionTexture(t.vertex3.Position + NewTileWorld, t.vertex3.TextureCoordinate);
+                            tempVertices[i++] = new VertexPositionTexture(t.vertex4.Position + NewTileWorld, t.vertex4.TextureCoordinate);
+                            tempVertices[i++] = new VertexPositionTexture(t.vertex5.Position + NewTileWorld, t.vertex5.TextureCoordinate);
                         }
                     }
 
@@ -363,7 +345,6 @@ namespace Oozi
                     }
                 }
             }
-            isFirstDraw = false;
 
             IndieEngine.Profiler.end("LevelLayerTile.DrawLayer()");
         }
@@ -433,8 +414,6 @@ namespace Oozi
         
         // Optimalizated
         bool isMovingTilesLayer;
-
-        bool isFirstDraw;
 
         private void findTileOnView()
         {
