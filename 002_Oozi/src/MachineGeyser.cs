@@ -126,7 +126,7 @@ namespace Oozi
                         offset1 = new Vector2(100, 0);
                         offset2 = new Vector2(200, 0);
                         offset3 = new Vector2(300, 0);
-                        offset3 = new Vector2(400, 0);
+                        offset4 = new Vector2(400, 0);
                         if (isShort)
                         {
                             particle = "W3_Gas_Left_02";
@@ -141,9 +141,9 @@ namespace Oozi
                     if (gameObject.definitionId == 761)
                     {
                         offset1 = new Vector2(-100, 0);
-                        offset1 = new Vector2(-200, 0);
-                        offset2 = new Vector2(-300, 0);
-                        offset3 = new Vector2(-400, 0);
+                        offset2 = new Vector2(-200, 0);
+                        offset3 = new Vector2(-300, 0);
+                        offset4 = new Vector2(-400, 0);
                         if (isShort)
                         {
                             offset1 = new Vector2(-100, 0);
