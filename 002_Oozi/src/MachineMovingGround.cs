@@ -64,10 +64,10 @@ namespace Oozi
 			if (targetOffset == Vector3.Zero)
 				targetOffset = new Vector3(0, 50, 0);
 
-			// outTime divides by SPEED_IN and inTime by SPEED_OUT. Example: offset (0,50),
-			// SPEED_IN 100 gives outTime 0.5 s. A zero speed gives an infinite time.
-			outTime = targetOffset.Length() / speedIn;
-			inTime = targetOffset.Length() / speedOut;
+			// outTime divides by SPEED_OUT and inTime by SPEED_IN. Example: offset (0,50),
+			// SPEED_OUT 100 gives outTime 0.5 s. A zero speed gives an infinite time.
+			outTime = targetOffset.Length() / speedOut;
+			inTime = targetOffset.Length() / speedIn;
 			// Called again so currentTime picks up the TIME_OFFSET just read; the earlier call ran
 			// before the script values were loaded.
 			reset();
