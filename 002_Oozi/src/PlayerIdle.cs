@@ -229,7 +229,7 @@ namespace Oozi
                             return;
                         }
                     }
-                    else if (move.Y < -0.5f && !InputModule.Get.MouseControl.IsDown)
+                    else if (move.Y < -0.5f && !InputModule.Get.MouseControl.IsDown && !player.DisableMovement)
                     {
                         player.playerThrow.ThrowDirection = Direction.Up;
                         player.playerThrow.execute(this.state);
