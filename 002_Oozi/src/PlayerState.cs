@@ -308,6 +308,7 @@ namespace Oozi
             if (animation == buttonPress && isAnimationEnd())
             {
                 animation = buttonPressToIdle;
+                animationTime = 0;
             }
 
             if (animation == buttonPressToIdle && isAnimationEnd())
