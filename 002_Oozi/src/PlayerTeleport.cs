@@ -67,7 +67,7 @@ namespace Oozi
             if (timeToTeleportOut > 0)
             {
                 timeToTeleportOut -= timeUnit;
-                if (timeToTeleportOut < 0)
+                if (timeToTeleportOut <= 0)
                 {
                     animation = teleportOut;
                     animationTime = 0;
