@@ -212,6 +212,8 @@ namespace ProjectMercury.Renderers
                     // Writes start at lastUnusedVertex so several emitters share one array in the
                     // same frame; the corner order matches the UV order and the index pattern from
                     // LoadContent.
+                    if (this.lastUnusedVertex + vertexCount + 4 > this.Vertices.Length)
+                        break;
                     this.Vertices[this.lastUnusedVertex + vertexCount++] = new ParticleVertex(ref corner0, ref colour, ref uv1);
                     this.Vertices[this.lastUnusedVertex + vertexCount++] = new ParticleVertex(ref corner1, ref colour, ref uv2);
                     this.Vertices[this.lastUnusedVertex + vertexCount++] = new ParticleVertex(ref corner2, ref colour, ref uv3);
