@@ -11,8 +11,8 @@ namespace Oozi
 		
 		public Properties(string filePath)
 		{	
-			// The filePath argument is not used; the path read here is always Content/enemy.conf.
-			StreamReader reader = new StreamReader(TheGame.Get.FixPath("Content/enemy.conf"));
+			// The file read here is the one named by the filePath argument.
+			StreamReader reader = new StreamReader(TheGame.Get.FixPath(filePath));
 	
 			while (!reader.EndOfStream)
 			{
