@@ -36,6 +36,7 @@ namespace Oozi
             }
             catch (System.Exception)
             {
+                wreq = null;
             }
         }
 
@@ -54,13 +55,13 @@ namespace Oozi
                 streamResponse.Close();
                 streamRead.Close();
 
-                // Cleared only on success; if the response throws, wreq stays set and every later
-                // Report returns at once.
+                // Cleared here on success; if the response throws, the catch below clears it so
+                // the next Report can be sent.
                 wreq = null;
             }
             catch (System.Exception)
             {
-                
+                wreq = null;
             }
         }
 
