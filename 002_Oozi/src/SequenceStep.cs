@@ -42,6 +42,8 @@ namespace Oozi {
             // Starting at the end time lets a backward playback step down from the end position.
             g = sequenceTotalTime;
             init();
+            // A jump ends with the gathered gravity at twice its take-off force; other steps keep 0.
+            enemy.forceGravity = 2 * enemy.forceJump;
         }
 
         public virtual void init() {                        
