@@ -142,6 +142,7 @@ namespace Oozi
             else
             {
                 animation.IsFullySampled = true;
+                animation.LastUnusedVertexIndex = 0;
             }
 
             // The shared vertexBuffer is locked so concurrent sampling calls cannot overwrite each
@@ -327,6 +328,7 @@ namespace Oozi
                     current.factor = left.factor;
                     current.factor.A = 255;
                     current.factor *= (float) left.factor.A/255.0f;
+                    current.remove = left.remove;
                 }
                 else if (left.remove == 2)
                 {
