@@ -763,7 +763,7 @@ namespace Oozi
 
     /// <summary>
     /// With a debugger attached, exceptions from loading propagate so they can be seen; otherwise
-    /// they are swallowed, which leaves IsLoading set if loading failed.
+    /// they are logged, the partly loaded level is dropped and IsLoading is cleared.
     /// </summary>
     protected void initializeNewLevelMBox() {
       if (System.Diagnostics.Debugger.IsAttached) {
@@ -771,7 +771,10 @@ namespace Oozi
       } else {
         try {
           initializeNewLevel();
-        } catch (Exception) {
+        } catch (Exception e) {
+          Configuration.logMessage(this, "Level loading failed: " + e);
+          level = null;
+          IsLoading = false;
         }
       }
     }
