@@ -13,9 +13,4 @@ namespace Oozi
         ClimbJump, Punch, Wall, Hook, SlideLow, Throw, Hide, Teleport, ButtonPress
     }
     enum state { crouching, lookingUp, climbing, running, falling, borderUp, borderDown, idle, fall, jump }
-
-    public interface WaitSequence
-    {
-        void initWait();
-    }
 }

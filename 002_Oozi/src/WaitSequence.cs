@@ -1,0 +1,7 @@
+namespace Oozi
+{
+    public interface WaitSequence
+    {
+        void initWait();
+    }
+}
