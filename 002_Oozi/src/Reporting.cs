@@ -32,7 +32,7 @@ namespace Oozi
                 RequestState rs = new RequestState();
                 rs.Request = wreq;
 
-                wreq.BeginGetResponse(new AsyncCallback(nothing), rs);
+                wreq.BeginGetResponse(new AsyncCallback(responseReceived), rs);
             }
             catch (System.Exception)
             {
@@ -44,7 +44,7 @@ namespace Oozi
         /// Completion callback: reads one line of the response and clears wreq so the next report
         /// can be sent.
         /// </summary>
-        static void nothing(IAsyncResult async)
+        static void responseReceived(IAsyncResult async)
         {
             try
             {
