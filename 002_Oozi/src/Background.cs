@@ -186,7 +186,7 @@ namespace Oozi
 
             // The scale is relative to a 720-pixel-high reference; for example a 1080-high
             // viewport gives 1.5.
-            float scaleX = IndieEngine.GraphicsModule.Get.ViewportSize.Y / (float)720;
+            float scaleX = IndieEngine.GraphicsModule.Get.ViewportSize.Y / 720;
             float scaleY = scaleX;
 
             // With letterboxing the width is also scaled by the viewport aspect divided by 16:9,

@@ -276,8 +276,8 @@ namespace Oozi
 
             // Out-of-map positions, including negative ones, are clamped onto the border cells
             // instead of indexing out of range.
-            x = (int)MathHelper.Clamp(x, 0, sizeX - 1);
-            y = (int)MathHelper.Clamp(y, 0, sizeY - 1);
+            x = MathHelper.Clamp(x, 0, sizeX - 1);
+            y = MathHelper.Clamp(y, 0, sizeY - 1);
 
             return new Microsoft.Xna.Framework.Point(x, y);
         }

@@ -57,7 +57,7 @@ namespace Oozi
 
                         // The cast to IBox assumes every collision item exposes a world position;
                         // a non-box item would throw here.
-                        basicEffect.World = Matrix.CreateTranslation(((Oozi.Model.IBox)region).world);
+                        basicEffect.World = Matrix.CreateTranslation(region.world);
 
                         foreach (EffectPass pass in basicEffect.CurrentTechnique.Passes)
                         {

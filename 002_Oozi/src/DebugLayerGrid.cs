@@ -39,13 +39,13 @@ namespace Oozi
 
 			// Screen-space lines cover twice the viewport each way; they are drawn below with
 			// identity matrices so they do not follow the camera.
-			for (i = (int)-d.GraphicsDevice.Viewport.Width; i < d.GraphicsDevice.Viewport.Width; i += gridSize) 
+			for (i = -d.GraphicsDevice.Viewport.Width; i < d.GraphicsDevice.Viewport.Width; i += gridSize) 
 			{
 				fixed2Lines.Add(new VertexPositionColor(new Vector3 (i, -d.GraphicsDevice.Viewport.Height, 0), gridColor));
 				fixed2Lines.Add(new VertexPositionColor(new Vector3 (i, d.GraphicsDevice.Viewport.Height, 0), gridColor));
 			}
 
-			for (j = (int)-d.GraphicsDevice.Viewport.Height; j < d.GraphicsDevice.Viewport.Height; j += gridSize) {
+			for (j = -d.GraphicsDevice.Viewport.Height; j < d.GraphicsDevice.Viewport.Height; j += gridSize) {
 				fixed2Lines.Add(new VertexPositionColor(new Vector3 (-d.GraphicsDevice.Viewport.Width, j, 0), gridColor));
 				fixed2Lines.Add(new VertexPositionColor(new Vector3 (d.GraphicsDevice.Viewport.Width, j, 0), gridColor));
 			}

@@ -59,7 +59,7 @@ namespace Oozi
                     machineId = 1154;
                 }
 
-                MachineBullet b = (MachineBullet)MachineBullet.CreateBullet(level, gameObject,machineId);
+                MachineBullet b = MachineBullet.CreateBullet(level, gameObject, machineId);
 
                 bullets.Add(b);
 

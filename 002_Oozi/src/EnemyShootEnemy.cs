@@ -193,7 +193,7 @@ namespace Oozi
 							bullet.velocity = new Vector2(getDirectionFactor() * bulletSpeed, 0);
 							if(gameObject.definitionId == BiohazardMonster_04_ID) {
 								// Aimed straight at the player's centre at bulletSpeed.
-								bullet.velocity =-((Vector3)((world + collisionBox.center - (level.player.world + level.player.collisionBox.center)).NormalizedSafeCopy()) * bulletSpeed).toVector2();
+								bullet.velocity =-((world + collisionBox.center - (level.player.world + level.player.collisionBox.center)).NormalizedSafeCopy() * bulletSpeed).toVector2();
 							}
 							bullet.world = world + collisionBox.center- bullet.collisionBox.center;
 							if(gameObject.definitionId == 693) bullet.world += Vector3.Up * 8;

@@ -147,9 +147,9 @@ namespace Oozi
         {
             GraphicsDevice = TheGame.Get.GraphicsDevice;
             spriteBatch = new SpriteBatch(TheGame.Get.GraphicsDevice);
-            basicEffect = ((Microsoft.Xna.Framework.Game)Game).Services.GetService(typeof(BasicEffect)) as BasicEffect;
-            gameScreenCamera = ((Microsoft.Xna.Framework.Game)Game).Services.GetService(typeof(GameScreenCamera)) as GameScreenCamera;
-            vertexDeclaration = ((Microsoft.Xna.Framework.Game)Game).Services.GetService(typeof(VertexDeclaration)) as VertexDeclaration;
+            basicEffect = Game.Services.GetService(typeof(BasicEffect)) as BasicEffect;
+            gameScreenCamera = Game.Services.GetService(typeof(GameScreenCamera)) as GameScreenCamera;
+            vertexDeclaration = Game.Services.GetService(typeof(VertexDeclaration)) as VertexDeclaration;
             objectsDefinition = TheGame.Get.Content.Load<Dictionary<int, ObjectDefinition>>("objects");
             backgrounds = TheGame.Get.Content.Load<Dictionary<string, BackgroundDefinition>>(TheGame.Get.IsWideScreen ? "background" : "background_43");
             defaultFont = TheGame.Get.Content.Load<SpriteFont>("fonts/font");

@@ -304,7 +304,7 @@ namespace Oozi
 
                 // XNA multiplies row vectors, so the steps apply left to right: flip, scale, move
                 // to world position, then the flip correction.
-                basicEffect.World = flip * Matrix.CreateScale((float)scale) *
+                basicEffect.World = flip * Matrix.CreateScale(scale) *
                     Matrix.CreateTranslation(machine.world) * flipTranslation;
 
                 foreach (EffectPass effectPass in

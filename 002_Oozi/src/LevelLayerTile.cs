@@ -266,9 +266,9 @@ namespace Oozi
             currentTileAnimationTime += gameTime.ElapsedSeconds();
             // The frame advances at most once per draw, every three FRAME_TIMEs. Subtracting
             // instead of resetting keeps the leftover time.
-            if (currentTileAnimationTime > Configuration.FRAME_TIME * (float)3)
+            if (currentTileAnimationTime > Configuration.FRAME_TIME * 3)
             {
-                currentTileAnimationTime -= Configuration.FRAME_TIME * (float)3;
+                currentTileAnimationTime -= Configuration.FRAME_TIME * 3;
                 currentTileAnimationFrame++;
             }
 

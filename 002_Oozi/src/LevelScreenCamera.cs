@@ -100,7 +100,7 @@ namespace Oozi
             this.level = level;
             // With letterboxing the aspect is fixed at 16:9 regardless of the real window size.
             projectionMatrix = Matrix.CreatePerspectiveFieldOfView(
-                MathHelper.Pi / 4, (TheGame.Get.GameState.IsLetterboxing ? 16f / 9f : ((Game)level.Game).GraphicsDevice.Viewport.AspectRatio), distanceToNearPlane, distanceToFarPlane);
+                MathHelper.Pi / 4, (TheGame.Get.GameState.IsLetterboxing ? 16f / 9f : level.Game.GraphicsDevice.Viewport.AspectRatio), distanceToNearPlane, distanceToFarPlane);
 
             screenSize = new Vector3(getScreenWidth(), getScreenHeight(), 0);
 
@@ -316,7 +316,7 @@ namespace Oozi
             int prevVelocity = 0;
             
             Profiler.start("LevelScreenCamera.Update.RecalculatingView");
-            float viewport = (float)(IndieEngine.GraphicsModule.Get.ViewportSize.Y) / 720f;
+            float viewport = GraphicsModule.Get.ViewportSize.Y / 720f;
 
             // Catch-up limit grows with the player's depth: 0 at Y 600 or above, 10 pixels per 100
             // units below that, capped at 40 from Y 1000.
@@ -427,7 +427,7 @@ namespace Oozi
             // controller vibration shrink with it.
             if (shaking > 0)
             {
-                shaking -= (float)gameTime.ElapsedSeconds();
+                shaking -= gameTime.ElapsedSeconds();
 
                 _position += CommonTools.Random.randomHalfVector2() * shaking * 30;
                 InputModule.Get.MainController.SetVibration(shaking);

@@ -117,7 +117,7 @@ namespace Oozi
 
                 selectedHelpIndex = index;
                 playingTime = 0;
-                currentAnimation = animationShow[(int)selectedHelpIndex];
+                currentAnimation = animationShow[selectedHelpIndex];
                 currentAnimation.frameIndex = 0;
                 
             }

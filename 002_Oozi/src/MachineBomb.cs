@@ -122,7 +122,7 @@ namespace Oozi
                         break;
                     case Stage.Carried:
 
-                        if (level.player.currentState is PlayerThrow && !(level.player.playerThrow as PlayerThrow).throwInitialized)
+                        if (level.player.currentState is PlayerThrow && !level.player.playerThrow.throwInitialized)
                         {
                             // While a throw is being aimed, one arc step is simulated per frame
                             // from the stored prediction state, leaving a trail that previews the

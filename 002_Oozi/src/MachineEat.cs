@@ -164,7 +164,7 @@ namespace Oozi
 
             public MachineSpeechBubble(ModelGameObject gameObject) : base(gameObject) 
             {
-                timer = new IndieEngine.Components.D2.D2Text((IndieEngine.Components.D2.D2Group)null);
+                timer = new IndieEngine.Components.D2.D2Text(null);
                 timer.SetFont("small");
             }
 

@@ -66,7 +66,7 @@ public class MachineEatMove : Machine, IPhysics, Oozi.Model.IRegion, Oozi.Model.
                 }
             }
         }
-        if ((object)animation == (object)idle) {
+        if (animation == idle) {
             // While idle, the creature is updated only by the normal visibility rules. Once it
             // moves it asks to update always, so it can finish walking back off-screen.
             UpdateAlways = false;
@@ -79,7 +79,7 @@ public class MachineEatMove : Machine, IPhysics, Oozi.Model.IRegion, Oozi.Model.
                 Level.playSound("W4_FruitMonster_See");
             }
         }
-        if ((object)animation == (object)move || (object)animation == (object)idleToMove) {
+        if (animation == move || animation == idleToMove) {
             UpdateAlways = true;
             Move();
             // The walk is abandoned if the fruit left the ground or hands without having been
@@ -98,7 +98,7 @@ public class MachineEatMove : Machine, IPhysics, Oozi.Model.IRegion, Oozi.Model.
                 fruit.stage = MachineCarriedItem.Stage.Unpickable;
             }
         }
-        if ((object)animation == (object)eat) {
+        if (animation == eat) {
             // The dead flag makes explode and the sound happen once, though this branch runs every
             // frame of the animation.
             if (!fruit.dead) {
@@ -110,7 +110,7 @@ public class MachineEatMove : Machine, IPhysics, Oozi.Model.IRegion, Oozi.Model.
                 animation = moveBack;
             }
         }
-        if ((object)animation == (object)moveBack) {
+        if (animation == moveBack) {
             direction = oppositeDirection;
             Move();
             // The creature is home once it passes its placed X on the way back. This test assumes
@@ -132,7 +132,7 @@ public class MachineEatMove : Machine, IPhysics, Oozi.Model.IRegion, Oozi.Model.
     public void Move() {
         // Horizontal speed is signed by facing. Gravity adds downward motion, and both scale by
         // the frame time unit.
-        translation = (velocity * (float)(direction == Oozi.Model.Direction.Right ? 1 : -1) + new Microsoft.Xna.Framework.Vector2(0f, forceGravity)) * timeUnit;
+        translation = (velocity * (direction == Oozi.Model.Direction.Right ? 1 : -1) + new Microsoft.Xna.Framework.Vector2(0f, forceGravity)) * timeUnit;
         level.collisionManager.obslugaKolizjiZZiemia(this);
         world += new Microsoft.Xna.Framework.Vector3(translation + forceCollision, 0f);
         // A ground push upward means the creature landed, so accumulated gravity is cleared.

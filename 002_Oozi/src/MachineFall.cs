@@ -74,7 +74,7 @@ namespace Oozi
 
                 animation = idle;
 
-                fallingEnemy = (EnemyBullet)EnemyBullet.CreateBullet(level, gameObject, 1322);
+                fallingEnemy = EnemyBullet.CreateBullet(level, gameObject, 1322);
                 fallingEnemy.startParticle = "W4_TopTrap_Ammo_Start";
                 fallingEnemy.flightParticle = "W4_TopTrap_Ammo_Fall";
                 fallingEnemy.deathParticle = "W4_TopTrap_Ammo_Remove";

@@ -327,7 +327,7 @@ namespace Oozi
                 float num = (source - vector3).Length();
                 this.timer.FontSize = num / 100f;
                 this.timer.Position = source.toVector2();
-                float time = (float) Math.Ceiling((double) this.timeLeft);
+                float time = (float) Math.Ceiling(timeLeft);
                 if (time >= 10f)
                 {
                     timer.Position -= new Vector2(6, 0);

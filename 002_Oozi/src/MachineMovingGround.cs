@@ -215,7 +215,7 @@ namespace Oozi
 						// With Split at 0 a single effect goes at the middle of the edge, which
 						// also avoids dividing by zero.
 						if (Split > 0) {
-							TheGame.Get.ParticleManager.TriggerParticle(particle,Vector3.Lerp(origin,target,(float)i/(float)Split));
+							TheGame.Get.ParticleManager.TriggerParticle(particle,Vector3.Lerp(origin,target, i / (float)Split));
 						} else {
 							TheGame.Get.ParticleManager.TriggerParticle(particle,Vector3.Lerp(origin,target,0.5f));
 						}

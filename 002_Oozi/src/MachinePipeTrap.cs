@@ -63,7 +63,7 @@ namespace Oozi
 					enemies[i] = (Enemy)(level.createEnemy(this.spawnGameObjectId, startDiretion, Microsoft.Xna.Framework.Vector3.Zero, new Microsoft.Xna.Framework.Vector3[] { Microsoft.Xna.Framework.Vector3.Zero, new Microsoft.Xna.Framework.Vector3(50f, 50f, 0.0f) }));
 				else
 				{
-					enemies[i] = (EnemyBullet)EnemyBullet.CreateBullet(level, gameObject, 1211);
+					enemies[i] = EnemyBullet.CreateBullet(level, gameObject, 1211);
 					((EnemyBullet)enemies[i]).startParticle = "energyBallStart";
 					((EnemyBullet)enemies[i]).flightParticle = "energyBallIdle";
 					((EnemyBullet)enemies[i]).deathParticle = "energyBallRemove";

@@ -41,7 +41,7 @@ internal class MachinePlatformDisappear : Machine, ISequence, Oozi.Model.IOnEnte
     }
     public override void UpdateForMachine() {
         Microsoft.Xna.Framework.Vector3 savedWorld = world;
-        if ((object)animation == (object)idle) {
+        if (animation == idle) {
             bool playerOnTop = isCollisionWithPlayer();
             // The landing particle fires only on the first frame of contact. After that the timer
             // keeps running even if the player steps off.
@@ -60,7 +60,7 @@ internal class MachinePlatformDisappear : Machine, ISequence, Oozi.Model.IOnEnte
         }
         // The box is probed 70 units higher for one frame, so a player standing on top is caught
         // and carried. The saved world is restored afterwards, so the real position never changes.
-        if ((object)animation == (object)idle || (object)animation == (object)idleToHide) {
+        if (animation == idle || animation == idleToHide) {
             world -= new Microsoft.Xna.Framework.Vector3(0f, 70f, 0f);
             if (isCollisionWithPlayer()) {
                 level.player.onPlatform(this);
@@ -69,24 +69,24 @@ internal class MachinePlatformDisappear : Machine, ISequence, Oozi.Model.IOnEnte
         }
         // Collision goes 0.2 into the hide animation, so the player sinks with the bubble. The
         // flag stops a second removal.
-        if ((object)animation == (object)idleToHide && animationTime > 0.2f && !isCollisionRemoved) {
+        if (animation == idleToHide && animationTime > 0.2f && !isCollisionRemoved) {
             isCollisionRemoved = true;
             level.collisionManager.removeCollision(this);
             Level.Get.playSound("W4_BubblePlatform_Hide", WorldCenter);
         }
-        if ((object)animation == (object)idleToHide && animationTime > 5f) {
+        if (animation == idleToHide && animationTime > 5f) {
             animation = hideToIdle;
             TheGame.Get.ParticleManager.TriggerParticle("W4_BubblePlatform_Show", WorldCenter);
         }
         // Collision comes back 0.5 into the show animation. Clearing timeOnBubble here, not
         // earlier, keeps the idle branch from re-triggering straight away.
-        if ((object)animation == (object)hideToIdle && animationTime > 0.5f && isCollisionRemoved) {
+        if (animation == hideToIdle && animationTime > 0.5f && isCollisionRemoved) {
             isCollisionRemoved = false;
             level.collisionManager.addCollision(this);
             Level.Get.playSound("W4_BubblePlatform_Show", WorldCenter);
             timeOnBubble = 0f;
         }
-        if ((object)animation == (object)hideToIdle && isAnimationFinished()) {
+        if (animation == hideToIdle && isAnimationFinished()) {
             animation = idle;
         }
     }

@@ -67,7 +67,7 @@ namespace Oozi
 
 
                             //Update selected item after interaction with slider & levels
-                            offset = (int)MathHelper.Clamp(offset, 0, traversionList.Count - 8 + 4);
+                            offset = MathHelper.Clamp(offset, 0, traversionList.Count - 8 + 4);
                             for (int i = 0; i < traversionList.Count; i++)
                             {
                                 // Only rows that are currently shown (alpha above 0) react to the
@@ -96,7 +96,7 @@ namespace Oozi
 							}
                             // The selection always stays within 0..Count-1, whatever the combined
                             // change from slider, hover and arrows.
-                            selectedItem = (int)MathHelper.Clamp(selectedItem + offsetChange, 0, traversionList.Count - 1);
+                            selectedItem = MathHelper.Clamp(selectedItem + offsetChange, 0, traversionList.Count - 1);
 							
 
                             if (selectedBefore != selectedItem)

@@ -448,7 +448,7 @@ namespace Oozi
             }
             level.loadDefinition(gameObject);
             // The collision box is set to the rectangle from (25, 25) to (75, 100) in model space.
-            Utils.changeCollisionBox((IRegion)gameObject, new Vector3[] { new Vector3(25, 25, 0), new Vector3(75, 100, 0) });
+            Utils.changeCollisionBox(gameObject, new Vector3[] { new Vector3(25, 25, 0), new Vector3(75, 100, 0) });
             // The player starts dead and does not update until a spawn clears this.
             dead = true;
             vertexs = new VertexPositionColorTexture[1];

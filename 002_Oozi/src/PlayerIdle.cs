@@ -187,7 +187,7 @@ namespace Oozi
 
                 if (animation == takeIdle)
                 {
-                    Vector2 move = IndieEngine.InputModule.Get.MainController.getVector2((int)IndieEngine.Controller.MOVE_STICK);
+                    Vector2 move = IndieEngine.InputModule.Get.MainController.getVector2(Controller.MOVE_STICK);
                     // && binds tighter than ||, so a new mouse click throws up even while the
                     // mouse is held down.
                     if (move.Y < -0.5f && !InputModule.Get.MouseControl.IsDown || InputModule.Get.MouseControl.IsNewClick())
@@ -202,7 +202,7 @@ namespace Oozi
 
                     // Jump while carrying throws in the stick direction past 0.5 on an axis, X
                     // before Y, and otherwise the facing direction; it never jumps.
-                    if (InputModule.Get.MainController.getBool((int)Controller.KEY_JUMP, true) && !player.DisableMovement)
+                    if (InputModule.Get.MainController.getBool(Controller.KEY_JUMP, true) && !player.DisableMovement)
                     {
                         if (move.X > 0.5f)
                         {
@@ -252,7 +252,7 @@ namespace Oozi
             {
                 player.hitState.execute(this.state);
             }
-            else if (player.isRegionHide != null && InputModule.Get.MainController.getBool((int)Controller.KEY_JUMP, true) && !player.DisableMovement)
+            else if (player.isRegionHide != null && InputModule.Get.MainController.getBool(Controller.KEY_JUMP, true) && !player.DisableMovement)
             {
                 player.playerHide.execute(this.state);
             }

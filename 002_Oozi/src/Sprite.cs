@@ -327,7 +327,7 @@ namespace Oozi
 
                     current.factor = left.factor;
                     current.factor.A = 255;
-                    current.factor *= (float) left.factor.A/255.0f;
+                    current.factor *= left.factor.A / 255.0f;
                     current.remove = left.remove;
                 }
                 else if (left.remove == 2)

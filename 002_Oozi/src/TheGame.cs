@@ -144,7 +144,7 @@ namespace Oozi
     /// </summary>
     public bool IsWideScreen {
       get {
-        return !GameState.IsLetterboxing && GraphicsModule.Get.ViewportSize.X / (float)GraphicsModule.Get.ViewportSize.Y > 1.5555556f;
+        return !GameState.IsLetterboxing && GraphicsModule.Get.ViewportSize.X / GraphicsModule.Get.ViewportSize.Y > 1.5555556f;
       }
     }
 

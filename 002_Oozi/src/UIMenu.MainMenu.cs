@@ -430,9 +430,9 @@ namespace Oozi
                     {
                         // In the demo, the story level is mapped to a fixed text: level 0 shows
                         // 0/24, 2 shows 1/24, 6 shows 2/24, and any other level shows 3/24.
-                        component.progressTexts[0].SetText((int)TheGame.Get.GameState.StoryModeLevel == 0 ? "0/24" :
-                            (int)TheGame.Get.GameState.StoryModeLevel == 2 ? "1/24" :
-                            (int)TheGame.Get.GameState.StoryModeLevel == 6 ? "2/24" :
+                        component.progressTexts[0].SetText(TheGame.Get.GameState.StoryModeLevel == 0 ? "0/24" :
+                            TheGame.Get.GameState.StoryModeLevel == 2 ? "1/24" :
+                            TheGame.Get.GameState.StoryModeLevel == 6 ? "2/24" :
                             "3/24");
                     }
                     component.difficulty.Image = UIMenu.Get.LanguageTexture2;

@@ -432,7 +432,7 @@ namespace Oozi
                         background.AlphaModifier = 255;
                         // change is the one-step axis change this frame; dred is the held axis
                         // value used for auto-repeat.
-                        int change = (int)InputModule.Get.MainController.GetAxisChange(113730);
+                        int change = InputModule.Get.MainController.GetAxisChange(113730);
 
                         int dred = (int)InputModule.Get.MainController.getFloat(113730);
 
