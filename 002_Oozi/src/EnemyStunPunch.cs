@@ -169,7 +169,7 @@ namespace Oozi
                 level.actionButtonMarker.markerActive = true;
                 level.actionButtonMarker.show(world + collisionBox.center + new Vector3(-50.0f, -100.0f, 0.0f));
 
-                if (InputModule.Get.MainController.getBool(6) && !level.player.DisableMovement)
+                if (InputModule.Get.MainController.getBool(TheGame.ActionSpecial) && !level.player.DisableMovement)
                 {
                     level.player.Punch();
                     level.actionButtonMarker.markerActive = true;

@@ -246,8 +246,8 @@ namespace Oozi
             // The null check must come first, because waitingForAnyKey is read from the level.
             if (Game.level != null && Game.level.waitingForAnyKey)
             {
-                if (InputModule.Get.MainController.getBool(113732, true) ||
-                    InputModule.Get.MainController.getBool(113733, true) ||
+                if (InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true) ||
+                    InputModule.Get.MainController.getBool(PlayerControlKeys.ACTION_BACK, true) ||
                     InputModule.Get.MainController.getBool(3, true) ||
                     InputModule.Get.MouseControl.IsNewClick())
                 {

@@ -647,7 +647,7 @@ namespace Oozi
             Profiler.start("Level.TutorialTable");
             // The table opens only when a message is pending, the player is on the ground, and
             // controller input 3 is pressed.
-            if (player.isOnGround() && isTutorialTableReady() && !isTutorialTablePresented() && IndieEngine.InputModule.Get.MainController.getBool(3))
+            if (player.isOnGround() && isTutorialTableReady() && !isTutorialTablePresented() && IndieEngine.InputModule.Get.MainController.getBool(TheGame.ActionTutorial))
             {
                 showTutorialTable();
             }

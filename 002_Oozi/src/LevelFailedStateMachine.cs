@@ -148,7 +148,7 @@ namespace Oozi
 				}
 				if (Level.Get.isBossLevel())
 				{
-					if ( ( InputModule.Get.MainController.getBool(113732, true)) ||  IndieEngine.InputModule.Get.MouseControl.IsNewClick() )
+					if ( ( InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true)) ||  IndieEngine.InputModule.Get.MouseControl.IsNewClick() )
 					{
 						// On boss levels input is ignored until the banner has moved to HIDE, so a
 						// click during the show animation cannot skip it.

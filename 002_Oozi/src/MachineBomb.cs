@@ -291,7 +291,7 @@ namespace Oozi
             {
                 level.actionButtonMarker.markerActive = true;
                 level.actionButtonMarker.show(this.world + collisionBox.center + new Vector3(-37, -100, 0));
-                if (InputModule.Get.MainController.getBool(6, true) && !level.player.DisableMovement)
+                if (InputModule.Get.MainController.getBool(TheGame.ActionSpecial, true) && !level.player.DisableMovement)
                 {
                     level.actionButtonMarker.markerActive = true;
 

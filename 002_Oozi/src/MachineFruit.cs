@@ -248,7 +248,7 @@ namespace Oozi
             {
                 this.level.actionButtonMarker.markerActive = true;
                 this.level.actionButtonMarker.show(this.world + (this.collisionBox.center + new Vector3(-37f, -100f, 0f)));
-                if (InputModule.Get.MainController.getBool(6) && !this.level.player.DisableMovement)
+                if (InputModule.Get.MainController.getBool(TheGame.ActionSpecial) && !this.level.player.DisableMovement)
                 {
                     level.actionButtonMarker.markerActive = true;
                     if ((this.level.player.world.X + this.level.player.collisionBox.center.X) + (this.level.player.getDirectionFactor() * -130f - 10f) > (this.world.X + this.collisionBox.center.X))

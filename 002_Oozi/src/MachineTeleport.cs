@@ -97,7 +97,7 @@ namespace Oozi
                     level.actionButtonMarker.markerActive = true;
                     level.actionButtonMarker.show(this.WorldCenter + new Vector3(-96, -115, 0));
 
-                    if (InputModule.Get.MainController.getBool(6, true))
+                    if (InputModule.Get.MainController.getBool(TheGame.ActionSpecial, true))
                     {
                         level.player.DisableMovement = true;
                         level.player.velocity = Vector2.Zero;

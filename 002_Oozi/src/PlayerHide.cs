@@ -65,7 +65,7 @@ namespace Oozi
                 player.world = new Vector3(MathHelper.Lerp(initialWorld.X, player.isRegionHide.world.X + player.isRegionHide.collisionBox.center.X - player.collisionBox.center.X, stateTime / idle.totalAnimationTime), player.world.Y, player.world.Z);
             }
 
-            if (InputModule.Get.MainController.getBool(6, true))
+            if (InputModule.Get.MainController.getBool(TheGame.ActionSpecial, true))
                 if (animation == stateAnimation)
                 {
                     animation = hideToIdle;

@@ -217,7 +217,7 @@ namespace Oozi
 				// The transition-into-idle animations count too, so a quick press during the lean
 				// still leaves the hook.
 				if (animation == HookFallIdle || animation == HookJumpDirIdle || animation == HookJumpUpIdle || animation == HookToHookFallIdle || animation == HookToHookJumpDirIdle || animation == HookToHookJumpUpIdle || animation == hookUpIdleUp || animation == hookUpIdleDown || animation == hookUpIdleDir || animation == hookUpIdleDir2 ) {
-					if (isJump() && InputModule.Get.MainController.getBool(2,true) ) {
+					if (isJump() && InputModule.Get.MainController.getBool(TheGame.ActionJump, true) ) {
 				
 						jumpInitialized = true;
 						if (JumpDirection == Direction.Left || JumpDirection == Direction.Right) {

@@ -304,7 +304,7 @@ namespace Oozi
                             }
                         }
 
-                        if (InputModule.Get.MainController.getBool(113732, true))
+                        if (InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true))
                         {
                             int _selectedLevel = selectedLevel;
                             // Selection 0 is always playable; the other two need their unlock flag

@@ -575,7 +575,7 @@ namespace Oozi
                         // Confirm by the controller button or by a fresh click on the selection
                         // frame; the change == 0 test stops the same click from both moving and
                         // picking.
-                        if (InputModule.Get.MainController.getBool(113732, true) || (activeSelection.IsInside(InputModule.Get.MouseControl.MousePosition, 0) && InputModule.Get.MouseControl.IsNewClick() && change == 0))
+                        if (InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true) || (activeSelection.IsInside(InputModule.Get.MouseControl.MousePosition, 0) && InputModule.Get.MouseControl.IsNewClick() && change == 0))
                         {
                             int lvl = selectedLevel;
                             // A level can be picked only if reached and, in the demo, part of the

@@ -121,7 +121,7 @@ namespace Oozi
                             && PlatformModule.IsUsingGamePad &&
                             (
                                 axis != 0 ||
-                                InputModule.Get.MainController.getBool(113732, true) ||
+                                InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true) ||
                                 (InputModule.Get.MouseControl.IsNewClick() && IsHoveringItem)))
                         {
                             // Turning vibration on pulses the pad once at full strength as
@@ -135,7 +135,7 @@ namespace Oozi
                         //Bloom - Toggle
                         if (selectedItem == 3
                             && (axis != 0 ||
-                                InputModule.Get.MainController.getBool(113732, true) ||
+                                InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true) ||
                                 (InputModule.Get.MouseControl.IsNewClick() && IsHoveringItem)))
                         {
                             Configuration.BloomEnabled = !Configuration.BloomEnabled;
@@ -146,7 +146,7 @@ namespace Oozi
                         if (selectedItem == 4
                             && !UIMenu.Get.isPauseMenu
                             && (axis != 0 ||
-                                InputModule.Get.MainController.getBool(113732, true) ||
+                                InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true) ||
                                 (InputModule.Get.MouseControl.IsNewClick() && IsHoveringItem)))
                         {
                             // This marks the screen settings as dirty so the change can be applied
@@ -161,7 +161,7 @@ namespace Oozi
                         if (selectedItem == 5
                             && !UIMenu.Get.isPauseMenu
                             && (axis != 0 ||
-                                InputModule.Get.MainController.getBool(113732, true) ||
+                                InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true) ||
                                 (((InputModule.Get.MouseControl.IsNewClick() ||
                                 (InputModule.Get.MouseControl.IsButtonRight && !InputModule.Get.MouseControl.WasButtonRight)) && IsHoveringItem))))
                         {
@@ -169,7 +169,7 @@ namespace Oozi
                             // confirm input steps forward, and a right click steps back.
                             if (axis == 0) // mouse
                             {
-                                if (InputModule.Get.MouseControl.IsNewClick() || InputModule.Get.MainController.getBool(113732, true))
+                                if (InputModule.Get.MouseControl.IsNewClick() || InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true))
                                     axis = 1;
                                 else
                                     axis = -1;

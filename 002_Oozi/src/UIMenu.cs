@@ -776,13 +776,13 @@ namespace Oozi
 
                     // The particle offsets (-353, 224) and (351, 224) are relative to the screen
                     // centre and sit near the hint images placed at (+/-300, 224) from the centre.
-                    if (InputModule.Get.MainController.getBool(113732, true))
+                    if (InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true))
                     {
                         TheGame.Get.ParticleManager.TriggerParticle("menu_A", GraphicsModule.Get.ViewportSize * 0.5f + new Vector2(-353, 224));
                         Level.playSound("GUI_Button_Pressed");
                     }
 
-                    if (InputModule.Get.MainController.getBool(113733, true))
+                    if (InputModule.Get.MainController.getBool(PlayerControlKeys.ACTION_BACK, true))
                     {
                         TheGame.Get.ParticleManager.TriggerParticle("menu_B", GraphicsModule.Get.ViewportSize * 0.5f + new Vector2(351, 224));
                         Level.playSound("GUI_Button_Pressed");
