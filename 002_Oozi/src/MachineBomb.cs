@@ -122,7 +122,7 @@ namespace Oozi
                         break;
                     case Stage.Carried:
 
-                        if (level.player.currentState is PlayerThrow && !(level.player.playerThrow as PlayerThrow).throwInitialized)
+                        if (level.player.currentState is PlayerThrow && !level.player.playerThrow.throwInitialized)
                         {
                             // While a throw is being aimed, one arc step is simulated per frame
                             // from the stored prediction state, leaving a trail that previews the
@@ -291,7 +291,7 @@ namespace Oozi
             {
                 level.actionButtonMarker.markerActive = true;
                 level.actionButtonMarker.show(this.world + collisionBox.center + new Vector3(-37, -100, 0));
-                if (InputModule.Get.MainController.getBool(6, true) && !level.player.DisableMovement)
+                if (InputModule.Get.MainController.getBool(TheGame.ActionSpecial, true) && !level.player.DisableMovement)
                 {
                     level.actionButtonMarker.markerActive = true;
 

@@ -32,10 +32,11 @@ namespace Oozi
                 RequestState rs = new RequestState();
                 rs.Request = wreq;
 
-                wreq.BeginGetResponse(new AsyncCallback(nothing), rs);
+                wreq.BeginGetResponse(new AsyncCallback(responseReceived), rs);
             }
             catch (System.Exception)
             {
+                wreq = null;
             }
         }
 
@@ -43,7 +44,7 @@ namespace Oozi
         /// Completion callback: reads one line of the response and clears wreq so the next report
         /// can be sent.
         /// </summary>
-        static void nothing(IAsyncResult async)
+        static void responseReceived(IAsyncResult async)
         {
             try
             {
@@ -54,13 +55,13 @@ namespace Oozi
                 streamResponse.Close();
                 streamRead.Close();
 
-                // Cleared only on success; if the response throws, wreq stays set and every later
-                // Report returns at once.
+                // Cleared here on success; if the response throws, the catch below clears it so
+                // the next Report can be sent.
                 wreq = null;
             }
             catch (System.Exception)
             {
-                
+                wreq = null;
             }
         }
 

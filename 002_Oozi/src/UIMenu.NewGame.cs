@@ -432,7 +432,7 @@ namespace Oozi
                         background.AlphaModifier = 255;
                         // change is the one-step axis change this frame; dred is the held axis
                         // value used for auto-repeat.
-                        int change = (int)InputModule.Get.MainController.GetAxisChange(113730);
+                        int change = InputModule.Get.MainController.GetAxisChange(113730);
 
                         int dred = (int)InputModule.Get.MainController.getFloat(113730);
 
@@ -575,7 +575,7 @@ namespace Oozi
                         // Confirm by the controller button or by a fresh click on the selection
                         // frame; the change == 0 test stops the same click from both moving and
                         // picking.
-                        if (InputModule.Get.MainController.getBool(113732, true) || (activeSelection.IsInside(InputModule.Get.MouseControl.MousePosition, 0) && InputModule.Get.MouseControl.IsNewClick() && change == 0))
+                        if (InputModule.Get.MainController.getBool(InputModuleButtons.ACCEPT, true) || (activeSelection.IsInside(InputModule.Get.MouseControl.MousePosition, 0) && InputModule.Get.MouseControl.IsNewClick() && change == 0))
                         {
                             int lvl = selectedLevel;
                             // A level can be picked only if reached and, in the demo, part of the
