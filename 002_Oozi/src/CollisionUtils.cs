@@ -14,8 +14,9 @@ namespace Oozi
         /// </summary>
         public static ResultatKolizji sprawdzKolizje(IRegion obiektA, IRegion obiektB, Vector2 przesuniecieObiektuA)
         {
+            Vector3 diffPos = obiektA.world - obiektB.world;
             ResultatKolizji wynikKolizji = new ResultatKolizji();
-            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(przesuniecieObiektuA, 0)).Intersects(obiektB.collisionBox.boundingBox))
+            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, diffPos + new Vector3(przesuniecieObiektuA, 0)).Intersects(obiektB.collisionBox.boundingBox))
             {
                 // domyslnie sa kolizja
                 wynikKolizji.czyObrysBedzieWKolizjiPoPrzesunieciu = true;
@@ -90,7 +91,7 @@ namespace Oozi
 
 
 
-                        Vector2 d = Utils.convertToVector2(obiektA.world + obiektA.collisionBox.center - obiektB.world - obiektB.collisionBox.center);
+                        Vector2 d = Utils.convertToVector2(diffPos + obiektA.collisionBox.center - obiektB.collisionBox.center);
                         // The axis is turned to point from B towards A, so the push-out vector
                         // moves A away from B and not deeper into it.
                         if (Vector2.Dot(d, wektorNajdluzszejKrzatki) < 0)
@@ -237,9 +238,10 @@ namespace Oozi
         /// </summary>
         public static Vector2 sprawdzKolizjeProbkowanie(IRegion obiektA, IRegion obiektB, Vector2 przesuniecieObiektuA)
         {
+            Vector3 diffPos = obiektA.world - obiektB.world;
             Vector2 wynikKolizji = przesuniecieObiektuA;
 
-            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(przesuniecieObiektuA, 0)).Intersects(obiektB.collisionBox.boundingBox))
+            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, diffPos + new Vector3(przesuniecieObiektuA, 0)).Intersects(obiektB.collisionBox.boundingBox))
             {
                 // jezeli bedzie wchodzil w kolizje wez dane wektorowe objektu i podziel je na kolizje od prawej do lewej
                 Vector2 p = przesuniecieObiektuA / 2f;
@@ -253,7 +255,7 @@ namespace Oozi
                     if (Math.Abs(p.X) < 0.01f && Math.Abs(p.Y) < 0.01f)
                         break;
 
-                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(wynikKolizji, 0)).Intersects(obiektB.collisionBox.boundingBox))
+                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, diffPos + new Vector3(wynikKolizji, 0)).Intersects(obiektB.collisionBox.boundingBox))
                         wynikKolizji -= p;
                     else
                     {
@@ -274,9 +276,10 @@ namespace Oozi
         /// </summary>
         public static Vector2 sprawdzKolizjeProbkowanieXY(IRegion obiektA, IRegion obiektB, Vector2 przesuniecieObiektuA)
         {
+            Vector3 diffPos = obiektA.world - obiektB.world;
             Vector2 wynikKolizji = przesuniecieObiektuA;
 
-            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(przesuniecieObiektuA, 0)).Intersects(obiektB.collisionBox.boundingBox))
+            if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, diffPos + new Vector3(przesuniecieObiektuA, 0)).Intersects(obiektB.collisionBox.boundingBox))
             {
                 // jezeli bedzie wchodzil w kolizje wez dane wektorowe objektu i podziel je na kolizje od prawej do lewej
                 float x = przesuniecieObiektuA.X / 2f;
@@ -288,7 +291,7 @@ namespace Oozi
                     if (Math.Abs(x) < 0.01f)
                         break;
 
-                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(wynikKolizji, 0)).Intersects(obiektB.collisionBox.boundingBox))
+                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, diffPos + new Vector3(wynikKolizji, 0)).Intersects(obiektB.collisionBox.boundingBox))
                         wynikKolizji -= new Vector2(x, 0);
                     else
                     {
@@ -308,7 +311,7 @@ namespace Oozi
 
                     y /= 2f;
 
-                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, obiektA.world - obiektB.world + new Vector3(wynikKolizji, 0)).Intersects(obiektB.collisionBox.boundingBox))
+                    if (Utils.moveBoundingBox(obiektA.collisionBox.boundingBox, diffPos + new Vector3(wynikKolizji, 0)).Intersects(obiektB.collisionBox.boundingBox))
                         wynikKolizji -= new Vector2(0, y);
                     else
                     {
