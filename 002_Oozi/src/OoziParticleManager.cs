@@ -906,15 +906,15 @@ namespace Oozi
                 // loop.
                 syncEvent.WaitOne();
 
-                // A wake-up with the flag already false does nothing but re-arm the event.
+                // Reset comes before the update, so a Set made once UpdateParticles has cleared the
+                // flag (the next frame's signal) is kept for the next pass.
+                syncEvent.Reset();
+
+                // A wake-up with the flag already false does nothing.
                 if (preparingParticlesForDrawing)
                 {
                     UpdateParticles();
                 }
-
-                // Reset comes after the update. A Set made while UpdateParticles is still running
-                // is wiped out here, so at most one update runs per signal.
-                syncEvent.Reset();
             }
         }
 

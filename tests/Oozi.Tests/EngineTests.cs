@@ -1,5 +1,7 @@
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using IndieEngine;
 using IndieEngine.Components.D2;
 using Microsoft.Xna.Framework;
@@ -120,6 +122,7 @@ namespace Oozi.Tests
                 fixture.Tap(Keys.Enter);
                 fixture.FramesUntil(() => UIMenu.Get.StateMachine.CurrentState.GetType().Name == "MainMenuState", 5);
                 Assert.Equal(-1, menu.options.FindIndex(o => ((D2GameScreenElement)o).IsSelected));
+
             });
         }
 
@@ -145,6 +148,32 @@ namespace Oozi.Tests
                 particles.Update(2f, false, (int)OoziParticleManager.DrawLayer.AfterMenu);
                 Assert.Equal(0, particles.Sum(effect => effect.ActiveParticlesCount));
                 particles.UpdateParticles();
+
+                // The worker thread (which a started game runs; this one has finished) prepares
+                // every frame that is signalled, each as soon as the one before is drawn.
+                FieldInfo preparing = typeof(OoziParticleManager).GetField("preparingParticlesForDrawing", BindingFlags.Instance | BindingFlags.NonPublic);
+                MethodInfo work = typeof(OoziParticleManager).GetMethod("PrepareParticlesForDrawingThreaded", BindingFlags.Instance | BindingFlags.NonPublic);
+                fixture.Game.finished = false;
+                Thread worker = new Thread(() => work.Invoke(particles, null));
+                worker.Start();
+                try
+                {
+                    for (int frame = 0; frame < 2000; frame++)
+                    {
+                        particles.PrepareParticlesForDrawing();
+                        Stopwatch wait = Stopwatch.StartNew();
+                        while ((bool)preparing.GetValue(particles))
+                        {
+                            Assert.True(wait.ElapsedMilliseconds < 2000, "frame " + frame + " was never prepared");
+                        }
+                    }
+                }
+                finally
+                {
+                    fixture.Game.finished = true;
+                    particles.syncEvent.Set();
+                    worker.Join();
+                }
             });
         }
 
