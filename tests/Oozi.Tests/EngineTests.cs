@@ -123,6 +123,13 @@ namespace Oozi.Tests
                 fixture.FramesUntil(() => UIMenu.Get.StateMachine.CurrentState.GetType().Name == "MainMenuState", 5);
                 Assert.Equal(-1, menu.options.FindIndex(o => ((D2GameScreenElement)o).IsSelected));
 
+                // An element stretched in height (yScale) is still drawn at its own place.
+                D2GameScreenElement element = new D2GameScreenElement(null, new GameScreenElement("skel/Gui/MainMenu_Xbox_Idle_01/MainMenu_Xbox_Idle_01_Idle"));
+                element.Position = new Vector2(100, 200);
+                element.yScale = 2;
+                element.PreUpdate();
+                element.Draw(Vector2.Zero);
+                Assert.Equal(new Vector3(element.GetFinalPosition(), 0), element.GameScreenElement.World.Translation);
             });
         }
 

@@ -116,10 +116,9 @@ namespace IndieEngine.Components.D2
                 sY = ScaleOverride.Y;
             }
 
-            // The translation is divided by yScale, so with a yScale of 2 and y of 100 the model
-            // is placed at 50 and then stretched; for example the 10 times scale matches the Size
-            // set on assignment.
-            gameScreenElement.World = Matrix.CreateScale(10 * sX, 10 * sY * yScale, scaleDrawValue * 10) * Matrix.CreateTranslation(positionDrawValue.toVector3() / yScale);
+            // yScale stretches only the model's height, as D2Text's does its glyphs; the model is
+            // placed at its position. The 10 times scale matches the Size set on assignment.
+            gameScreenElement.World = Matrix.CreateScale(10 * sX, 10 * sY * yScale, scaleDrawValue * 10) * Matrix.CreateTranslation(positionDrawValue.toVector3());
             gameScreenElement.Draw(TheGame.Get.gameTime);
             base.Draw(screenOffset);
         }
