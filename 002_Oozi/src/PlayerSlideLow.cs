@@ -49,6 +49,7 @@ namespace Oozi
             if (isHit())
             {
                 animation = slideLowToSlideHit;
+                animationTime = 0;
                 PlayerHit.HitPlayer(player);
                 dontRepeat = true;
             }            

@@ -227,6 +227,18 @@ namespace Oozi.Tests
                 Assert.True(Player.CollisionEnabled);
                 Assert.True(Player.world.X > 3000);
                 Assert.Equal(1500, Player.world.Y);
+
+                // Hit after sliding longer than the slide-to-hit clip, it plays that clip first.
+                Place(2300);
+                fixture.Hold(Keys.Right);
+                fixture.FramesUntil(() => Player.world.X > 2450, 1, Step);
+                fixture.Hold(Keys.Right, Keys.Down);
+                fixture.FramesUntil(() => Player.currentState == Player.playerSlideLow && Player.playerSlideLow.animationTime > 0.6f, 2, Step);
+                Player.makeDamage(null);
+                fixture.Frame(Step);
+                Assert.Same(Player.playerSlideLow, Player.currentState);
+                Assert.True(Player.playerSlideLow.animationTime < Player.playerSlideLow.animation.totalAnimationTime);
+                fixture.Hold();
             });
         }
 
